@@ -1,0 +1,62 @@
+#region Using directives
+using System;
+#endregion
+
+namespace BelvoNex.Graphics
+{
+    /// <summary>
+    /// Base class for modules which contains GPU resources.
+    /// Provide mechanism of resource tracking and automated device lost handling.
+    /// </summary>
+    public abstract class ModuleWithContent : IDisposable
+    {
+        /// <summary>
+        /// Creates all resources once, and hooks device events so they are rebuilt after a reset or
+        /// a new device. Calls after the first do nothing.
+        /// </summary>
+        protected void InvalidateResources()
+        {
+            if(m_bDataCreated) {
+                return;
+            }
+            Engine.InternalCommunicator.GraphicsDeviceService.DeviceReset += DeviceResetHandler;
+            Engine.InternalCommunicator.GraphicsDeviceService.DeviceCreated += DeviceCreatedHandler;
+            CreateManagedResources();
+            CreateUnmanagedResources();
+
+            m_bDataCreated = true;
+        }
+
+        /// <summary>
+        /// A reset only loses unmanaged resources, so the managed ones are kept.
+        /// </summary>
+        private void DeviceResetHandler(object sender, EventArgs e)
+        {
+            CreateUnmanagedResources();
+        }
+
+        private void DeviceCreatedHandler(object sender, EventArgs e)
+        {
+            CreateManagedResources();
+            CreateUnmanagedResources();
+        }
+
+        protected abstract void CreateManagedResources();
+        protected abstract void CreateUnmanagedResources();
+
+        /// <summary>
+        /// Handlers stay attached after dispose, so a later device event can still recreate
+        /// resources.
+        /// </summary>
+        public void Dispose()
+        {
+            if(m_bDataCreated) {
+                ReleaseResources();
+            }
+        }
+
+        protected abstract void ReleaseResources();
+
+        private bool m_bDataCreated;
+    }
+}

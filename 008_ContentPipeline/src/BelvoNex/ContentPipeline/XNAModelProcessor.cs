@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+
+using System.ComponentModel;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Design;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Content.Pipeline;
+using Microsoft.Xna.Framework.Content.Pipeline.Graphics;
+using Microsoft.Xna.Framework.Content.Pipeline.Processors;
+using Microsoft.Xna.Framework.Content.Pipeline.Serialization.Compiler;
+
+namespace BelvoNex.ContentPipeline
+{
+    /// <summary>
+    /// Shown in the content pipeline's processor list under this display name.
+    /// </summary>
+    [ContentProcessor(DisplayName = "BelvoNex XNA model processor")]
+    class XNAModelProcessor : ModelProcessor
+    {
+        public override ModelContent Process(NodeContent input, ContentProcessorContext context)
+        {
+            // This runs before base.Process so the generated normal and tangent channels reach the
+            // built vertex data.
+            CalculateNormalsAndTangents(input);
+            CalculateBoundary(input);
+
+            // The boundaries are collected before this call and read back by index, so mesh i here
+            // must be the i-th mesh the boundary walk found.
+            ModelContent model = base.Process(input, context);
+
+            // Store the boundaries
+            for (int i = 0; i < model.Meshes.Count; i++)
+                model.Meshes[i].Tag = new ModelMeshTag(m_Boundaries[i]);
+
+            return model;
+        }
+        /// <summary>
+        /// This walks depth-first, adding one box per mesh from its untransformed positions. A
+        /// mesh's own children are not visited.
+        /// </summary>
+        void CalculateBoundary(NodeContent in_Content)
+        {
+            foreach (NodeContent child in in_Content.Children)
+            {
+                if (child is MeshContent)
+                {
+                    m_Boundaries.Add(BoundingBox.CreateFromPoints((child as MeshContent).Positions));
+                }
+                else
+                {
+                    CalculateBoundary(child);
+                }
+            }
+        }
+        void CalculateNormalsAndTangents(NodeContent in_Node)
+        {
+            MeshContent mesh = in_Node as MeshContent;
+            if (mesh != null)
+            {
+                // The true argument overwrites any normals the mesh already has.
+                MeshHelper.CalculateNormals(mesh, true);
+                bool flag = false;
+                foreach (GeometryContent geometry in mesh.Geometry)
+                {
+                    if (geometry.Vertices.Channels.Contains(VertexChannelNames.Tangent(0)))
+                    {
+                        flag = true;
+                        break;
+                    }
+                }
+                // Tangents and binormals come from texture channel 0, and only when no geometry in
+                // the mesh already has a tangent channel.
+                if (!flag)
+                {
+                    MeshHelper.CalculateTangentFrames(mesh, VertexChannelNames.TextureCoordinate(0), 
+                        VertexChannelNames.Tangent(0), VertexChannelNames.Binormal(0));
+                }
+            }
+            foreach (NodeContent child in in_Node.Children)
+            {
+                CalculateNormalsAndTangents(child);
+            }
+        }
+
+        List<BoundingBox> m_Boundaries = new List<BoundingBox>();
+    }
+}
