@@ -21,6 +21,7 @@ namespace BelvoNex
             DebugVisualizer = 1 << 1,
             FPSCounter      = 1 << 2,
             InputManager    = 1 << 3,
+            RenderUtilities = DebugVisualizer | FPSCounter,
         }
 
         /// <summary>

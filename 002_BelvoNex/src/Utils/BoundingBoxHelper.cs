@@ -13,7 +13,7 @@ namespace BelvoNex.Utils
         /// <param name="in_Source"></param>
         /// <param name="in_mWorld"></param>
         /// <returns></returns>
-        public static BoundingBox ToWorldSpace(BoundingBox in_Source, Matrix in_mWorld)
+        public static BoundingBox ToWorldSpace(this BoundingBox in_Source, Matrix in_mWorld)
         {
             // Old corners
             Vector3[] aOldCorners = in_Source.GetCorners();

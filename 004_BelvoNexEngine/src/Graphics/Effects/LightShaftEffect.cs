@@ -7,7 +7,6 @@ using BelvoNex.Engine.Graphics.Effects;
 using BelvoNex.Engine.Graphics.Viewers;
 using BelvoNex.Engine.Utils;
 using BelvoNex.Engine.World;
-using BelvoNex.Utils;
 
 namespace BelvoNex.Engine.Graphics.Effects {
   public class LightShaftEffect : VolumetricEffect {

@@ -2,6 +2,8 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using BelvoNex.Engine.World.Lighting;
+using BelvoNex.Engine.Graphics.Viewers;
+using BelvoNex.Engine.Utils;
 
 namespace BelvoNex.Engine.Graphics.PassAlgorithmProviders {
     public class DirectionalLightPassProviderDefault : LightPassProviderDefault {
@@ -26,5 +28,35 @@ namespace BelvoNex.Engine.Graphics.PassAlgorithmProviders {
         }
 
         public DirectionalLightPassProviderDefault(IRendererService renderer) : this(renderer, "") { }
+    }
+
+    /// <summary>
+    /// Directional light pass with a shadow map rendered along the light over the whole sector.
+    /// </summary>
+    public class DirectionalLightWithShadowsPassProviderDefault : DirectionalLightPassProviderDefault {
+        private readonly SimpleViewer lightViewer = new SimpleViewer(Matrix.Identity, Matrix.Identity);
+
+        /// <summary>
+        /// The light looks along its direction at the centre of the sector from outside the
+        /// sector's bounding sphere; an orthographic box around that sphere sees every caster.
+        /// </summary>
+        protected override void PrepareAdditionalInformation(RenderPassContext context) {
+            DirectionalLight dirLight = (DirectionalLight) Light;
+            BoundingBox bounds = context.ProcessedSector.Boundary;
+            Vector3 center = MathUtils.GetBoundingBoxCenter(bounds);
+            float radius = (bounds.Max - bounds.Min).Length() * 0.5f;
+
+            lightViewer.Setup(
+                Matrix.CreateLookAt(center - dirLight.Direction * radius, center, MathUtils.GetUpVectorForDirection(dirLight.Direction)),
+                Matrix.CreateOrthographicOffCenter(-radius, radius, -radius, radius, 0, 2 * radius));
+            RenderShadowMap(context, lightViewer);
+
+            base.PrepareAdditionalInformation(context);
+        }
+
+        public DirectionalLightWithShadowsPassProviderDefault(IRendererService renderer) : base(renderer, "_Shadows") {
+            TextureParameters.Add(new ParameterDescriptor<Texture>(StandartSemantics.ShadowTexture));
+            MatrixParameters.Add(new ParameterDescriptor<Matrix>(StandartSemantics.LightViewProjectionMatrix));
+        }
     }
 }

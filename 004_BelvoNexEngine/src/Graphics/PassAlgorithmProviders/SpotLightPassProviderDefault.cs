@@ -3,6 +3,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using BelvoNex.Engine.World.Lighting;
 using BelvoNex.Engine.World.Entities;
+using BelvoNex.Engine.Graphics.Viewers;
 
 namespace BelvoNex.Engine.Graphics.PassAlgorithmProviders
 {
@@ -106,5 +107,34 @@ namespace BelvoNex.Engine.Graphics.PassAlgorithmProviders
 			}
 		}
 		#endregion
+	}
+
+	/// <summary>
+	/// Spot light pass with a shadow map: the shadow casters seen from the spot are rendered into
+	/// the common 2D shadow target before the light is drawn.
+	/// </summary>
+	public class SpotLightWithShadowsPassProviderDefault : SpotLightPassProviderDefault
+	{
+		private readonly SimpleViewer	lightViewer = new SimpleViewer(Matrix.Identity, Matrix.Identity);
+
+		/// <summary>
+		/// The shadow map is rendered before the pre-pass, so the stencil marks are made on the
+		/// target the light is drawn into.
+		/// </summary>
+		protected override void PrepareAdditionalInformation(RenderPassContext context)
+		{
+			SpotLight	light = (SpotLight)Light;
+
+			lightViewer.Setup(light.Spot.ViewMatrix, light.Spot.ProjectionMatrix);
+			RenderShadowMap(context, lightViewer);
+
+			base.PrepareAdditionalInformation(context);
+		}
+
+		public SpotLightWithShadowsPassProviderDefault(IRendererService renderer) : base(renderer, "_Shadows")
+		{
+			TextureParameters.Add(new ParameterDescriptor<Texture>(StandartSemantics.ShadowTexture));
+			MatrixParameters.Add(new ParameterDescriptor<Matrix>(StandartSemantics.LightViewProjectionMatrix));
+		}
 	}
 }

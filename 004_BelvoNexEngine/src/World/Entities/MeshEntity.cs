@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Content;
 using BelvoNex.Engine.Utils;
 using BelvoNex.Engine.Exceptions;
 using Microsoft.Xna.Framework;
-using BelvoNex.Engine.ContentPipeline.Models;
 
 namespace BelvoNex.Engine.World.Entities
 {

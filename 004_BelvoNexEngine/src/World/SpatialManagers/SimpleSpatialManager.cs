@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using BelvoNex.Engine.Debugging;
 using BelvoNex.Engine.Graphics;
 using BelvoNex.Engine.Graphics.PassAlgorithmProviders;
 using BelvoNex.Engine.Utils;

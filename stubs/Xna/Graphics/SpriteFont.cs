@@ -1,0 +1,19 @@
+// Stand-in for XNA 1.0's Microsoft.Xna.Framework.Graphics.SpriteFont (see README.md): a System.Drawing font.
+namespace Microsoft.Xna.Framework.Graphics
+{
+    public sealed class SpriteFont
+    {
+        internal SpriteFont(System.Drawing.Font font, float spacing, int lineSpacing)
+        {
+            this.Font = font;
+            this.Spacing = spacing;
+            this.LineSpacing = lineSpacing;
+        }
+
+        internal System.Drawing.Font Font { get; }
+
+        internal float Spacing { get; }
+
+        internal int LineSpacing { get; }
+    }
+}
