@@ -13,7 +13,6 @@ using BelvoNex.Engine.World.Sectors;
 using BelvoNex.Engine.Graphics.Effects;
 using BelvoNex.Engine.Graphics.Viewers;
 using BelvoNex.Engine.Graphics.Postprocessing;
-using BelvoNex.Engine.Models.Loaders;
 
 namespace Demo
 {
@@ -43,7 +42,7 @@ namespace Demo
         ModelEntity[] modelEntities = new ModelEntity[modelEntitiesCount];
         ParticleSystem flameSystem;
         ParticleSystem fireballSystem;
-        LightShaftEffect lampShaft;
+        LightShaft lampShaft;
         View view;
         Camera camera;
         BackBufferHolder backBufferHolder;
@@ -167,7 +166,7 @@ namespace Demo
         {
             this.InitializeParticleSystems();
 
-            this.lampShaft = new ResourceTrackingLightShaftEffect(this.renderer, this.lampSpot, "Textures/LightShaft/Gobo", "Textures/LightShaft/Noise", this.contentManager);
+            this.lampShaft = new ResourceTrackingLightShaft(this.renderer, this.lampSpot, "Textures/LightShaft/Gobo", "Textures/LightShaft/Noise", this.contentManager);
             lampShaft.ProducesShadows = true;
             lampShaft.ShadowBias = 0.001f;
             lampShaft.Density = 2f;

@@ -44,7 +44,7 @@ namespace BelvoNexDemo1
         private SpotLight greenLight;
 
         // special effects
-        private ResourceTrackingLightShaftEffect lightShaft;
+        private ResourceTrackingLightShaft lightShaft;
 
         // manages and updates world (sectors, portals...)
         private WorldManager worldManager;
@@ -136,17 +136,17 @@ namespace BelvoNexDemo1
             worldManager.Sectors.Add(sector);
 
             // create lights
-            whiteLight = new SpotLight(new Spot(Vector3.Zero, Vector3.One, MathHelper.PiOver4, 0.1f, 30), Color.White, 2, true);
+            whiteLight = new SpotLight(new Spot(Vector3.Zero, Vector3.One, MathHelper.PiOver4, 0.1f, 30), Color.White, 2, 0.001f, true);
             // Aims from (15, 15, 15) straight at the origin. The white light's spot is replaced
             // every Update, so its values here only matter before the first update.
-            greenLight = new SpotLight(new Spot(new Vector3(15, 15, 15), new Vector3(-15, -15, -15), MathHelper.PiOver4, 0.1f, 30), Color.Green, 2, true);
+            greenLight = new SpotLight(new Spot(new Vector3(15, 15, 15), new Vector3(-15, -15, -15), MathHelper.PiOver4, 0.1f, 30), Color.Green, 2, 0.001f, true);
 
             // add lights to sector
             sector.Lights.Add(whiteLight);
             sector.Lights.Add(greenLight);
 
             // volumetric light shaft
-            lightShaft = new ResourceTrackingLightShaftEffect(renderer, new Spot(new Vector3(16.29f, 18.408f, -15.23f), new Vector3(10.25f, 0, -7.39f) - new Vector3(16.29f, 18.408f, -15.23f), MathHelper.PiOver4, 0.1f, 25), "Textures/LightShaftGobo", "Textures/LightShaftNoise", contentManager);
+            lightShaft = new ResourceTrackingLightShaft(renderer, new Spot(new Vector3(16.29f, 18.408f, -15.23f), new Vector3(10.25f, 0, -7.39f) - new Vector3(16.29f, 18.408f, -15.23f), MathHelper.PiOver4, 0.1f, 25), "Textures/LightShaftGobo", "Textures/LightShaftNoise", contentManager);
             lightShaft.Density = 3;
             sector.VisualEffects.Add(lightShaft);
         }

@@ -52,14 +52,6 @@ namespace BelvoNex.Engine.Graphics
             this.techniqueName = techniqueName;
         }
 
-        /// <summary>
-        /// Gets the base name of the technique effects draw this pass with.
-        /// </summary>
-        public string TechniqueName
-        {
-            get { return this.techniqueName; }
-        }
-
         protected ParameterDescriptorCollection<float> FloatParameters
         {
             get { return this.floatParameters; }

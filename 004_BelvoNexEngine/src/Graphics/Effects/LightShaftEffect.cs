@@ -233,7 +233,8 @@ namespace BelvoNex.Engine.Graphics.Effects {
       ResetChangebleParameters();
     }
 
-    protected override void PreRenderingSetup(Viewer viewer) {
+    protected override void PreRenderingSetup(RenderPassContext context) {
+      Viewer viewer = context.Viewer;
       if (viewer == null) {
         throw new ArgumentNullException("viewer");
       }
@@ -291,22 +292,13 @@ namespace BelvoNex.Engine.Graphics.Effects {
 
     /// <summary>
     /// Renders the shadow map from the spot's point of view before the shaft is drawn; it does
-    /// nothing, not even argument checks, when shadows are off.
+    /// nothing when shadows are off.
     /// </summary>
-    protected override void PrepareAdditionalInfo(IList<Entity> visibleEntities,
-      Sector affectedSector, Viewer viewer) {
+    protected override void PrepareAdditionalInfo(RenderPassContext context) {
       if (!producesShadows) {
         return;
       }
-      if (visibleEntities == null) {
-        throw new ArgumentNullException("visibleEntities");
-      }
-      if (affectedSector == null) {
-        throw new ArgumentNullException("affectedSector");
-      }
-      if (viewer == null) {
-        throw new ArgumentNullException("viewer");
-      }
+      Sector affectedSector = context.ProcessedSector;
 
       PrepareShadowCasters(affectedSector);
 
@@ -315,11 +307,9 @@ namespace BelvoNex.Engine.Graphics.Effects {
       // The push and pop must stay paired so the caller's render target comes back after the
       // shadow pass.
       Renderer.PushRenderTarget(Renderer.CommonShadow2DRenderTarget.Holder);
-      Renderer.ShadowSceneInfoPassProvider.LightNearDistance = spot.MinDistance;
-      Renderer.ShadowSceneInfoPassProvider.LightFarDistance = spot.MaxDistance;
       Renderer.ShadowSceneInfoPassProvider.Bias = shadowBias;
       Renderer.ShadowSceneInfoPassProvider.Perform(
-        new RenderPassContext(spotViewer, shadowCasters, affectedSector));
+        new RenderPassContext(spotViewer, shadowCasters, new List<VisualEffect>(), affectedSector));
       Renderer.PopRenderTarget();
     }
 

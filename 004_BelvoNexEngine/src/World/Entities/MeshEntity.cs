@@ -12,7 +12,7 @@ namespace BelvoNex.Engine.World.Entities
     /// Renderable entity loaded from a content resource; the model, bone transforms, bounds and
     /// batches are rebuilt whenever the graphics device is created again.
     /// </summary>
-    public class MeshEntity : Entity, IRenderableEntity
+    public class MeshEntity : Entity
     {
         public delegate void ModelReloadedHandler(MeshEntity entity);
 
@@ -23,9 +23,8 @@ namespace BelvoNex.Engine.World.Entities
         private readonly IServiceProvider serviceProvider;
         private readonly ContentManager contentManager;
         private readonly string resourceName;
-        private BatchCollection batches;
-        private BatchReadOnlyCollection batchesReadOnly;
-        private bool castsShadow;
+        private GeometryBatchCollection batches;
+        private GeometryBatchReadOnlyCollection batchesReadOnly;
 
         public Model Model
         {
@@ -68,7 +67,7 @@ namespace BelvoNex.Engine.World.Entities
         /// </summary>
         public MeshEntity(string resourceName, ContentManager contentManager, IServiceProvider serviceProvider,
             Vector3 position, Quaternion orientation, Vector3 scale, bool castsShadow)
-            : base(position, orientation, scale, new BoundingBox())
+            : this(position, orientation, scale, castsShadow)
         {
             if (resourceName == null)
             {
@@ -88,7 +87,6 @@ namespace BelvoNex.Engine.World.Entities
             this.serviceProvider = serviceProvider;
             this.contentManager = contentManager;
             this.resourceName = resourceName;
-            this.castsShadow = castsShadow;
 
             IGraphicsDeviceService graphicsDeviceService
                 = serviceProvider.GetService(typeof(IGraphicsDeviceService)) as IGraphicsDeviceService;
@@ -106,7 +104,14 @@ namespace BelvoNex.Engine.World.Entities
                 {
                     ReloadModel();
                 });
+        }
 
+        /// <summary>
+        /// For entities that load their model elsewhere and hand it to OnModelLoaded.
+        /// </summary>
+        protected MeshEntity(Vector3 position, Quaternion orientation, Vector3 scale, bool castsShadow)
+            : base(position, orientation, scale, new BoundingBox(), castsShadow)
+        {
             EntityTransformationChange += MeshEntity_EntityTransformationChange;
         }
 
@@ -131,7 +136,8 @@ namespace BelvoNex.Engine.World.Entities
 
                 for (int meshPartId = 0; meshPartId < modelMesh.MeshParts.Count; meshPartId++)
                 {
-                    batches[batchId++].GeometryPack.Transformation = meshTransform;
+                    batches[batchId].SortOrigin = Vector3.Transform(modelMesh.BoundingSphere.Center, meshTransform);
+                    batches[batchId++].Geometry.Transformation = meshTransform;
                 }
             }
         }
@@ -141,13 +147,18 @@ namespace BelvoNex.Engine.World.Entities
             return absoluteBoneTransforms[mesh.ParentBone.Index];            
         }
 
+        private void ReloadModel()
+        {
+            OnModelLoaded(contentManager.Load<Model>(resourceName));
+        }
+
         /// <summary>
         /// Order matters: bone transforms must be filled before the boundary and batch transforms
         /// read them, and subscribers are notified only after the entity is consistent.
         /// </summary>
-        public void ReloadModel()
+        protected void OnModelLoaded(Model model)
         {
-            model = contentManager.Load<Model>(resourceName);
+            this.model = model;
 
             absoluteBoneTransforms = new Matrix[model.Bones.Count];
             model.CopyAbsoluteBoneTransformsTo(absoluteBoneTransforms);
@@ -210,8 +221,8 @@ namespace BelvoNex.Engine.World.Entities
         {
             // New collections are created rather than cleared, so read-only wrappers handed out
             // earlier keep the old batches.
-            batches = new BatchCollection();
-            batchesReadOnly = new BatchReadOnlyCollection(batches);
+            batches = new GeometryBatchCollection();
+            batchesReadOnly = new GeometryBatchReadOnlyCollection(batches);
 
             for (int meshId = 0; meshId < model.Meshes.Count; meshId++)
             {
@@ -220,7 +231,7 @@ namespace BelvoNex.Engine.World.Entities
                 {
                     ModelMeshPart modelMeshPart = modelMesh.MeshParts[meshPartId];
 
-                    BatchGeometryPack geometryPack = new BatchGeometryPack(
+                    IndexedGeometryPack geometryPack = new IndexedGeometryPack(
                         modelMesh.VertexBuffer,
                         modelMesh.IndexBuffer,
                         modelMeshPart.VertexDeclaration,
@@ -233,20 +244,18 @@ namespace BelvoNex.Engine.World.Entities
                         modelMeshPart.PrimitiveCount, 
                         PrimitiveType.TriangleList);
 
-                    Batch batch = new Batch(modelMeshPart.Effect, geometryPack);
-
-                    batches.Add(batch);
+                    batches.Add(new GeometryBatch(modelMeshPart.Effect, geometryPack, Vector3.Zero));
                 }
             }
 
-            // Geometry packs start with Identity and get their real transforms here.
+            // Geometry packs start with Identity and get their real transforms and sort origins here.
             UpdateBatchCollectionTransformation();
         }
 
         /// <summary>
-        /// The viewer is ignored; every viewer gets the same batches.
+        /// The context is ignored; every pass and viewer gets the same batches.
         /// </summary>
-        public BatchReadOnlyCollection GetBatches(Viewer viewer)
+        public override GeometryBatchReadOnlyCollection GetBatches(RenderPassContext context)
         {
             return batchesReadOnly;
         }
@@ -256,18 +265,6 @@ namespace BelvoNex.Engine.World.Entities
             get
             {
                 return WorldBoundary;
-            }
-        }
-
-        public bool CastsShadow
-        {
-            get
-            {
-                return castsShadow;
-            }
-            set
-            {
-                castsShadow = value;
             }
         }
     }
