@@ -1,0 +1,192 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using BelvoNex.ContentPipeline.Model;
+using BelvoNex.Engine.Graphics;
+using BelvoNex.Engine.Graphics.Effects;
+using BelvoNex.Engine.Graphics.Postprocessing;
+using BelvoNex.Engine.Utils;
+using BelvoNex.Engine.World;
+using BelvoNex.Engine.World.Entities;
+using BelvoNex.Engine.World.Sectors;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Content.Pipeline;
+using Microsoft.Xna.Framework.Graphics;
+using Xunit;
+
+namespace BelvoNex.Tests
+{
+    /// <summary>
+    /// What the demos put in their scenes: model entities, particle systems, light shafts and filters.
+    /// </summary>
+    public class SceneElementTests
+    {
+        static readonly string BaseDirectory = AppDomain.CurrentDomain.BaseDirectory;
+
+        /// <summary>
+        /// Builds the placeholder model (a unit box about the origin) into TestContent/<paramref name="asset"/>.
+        /// </summary>
+        static void BuildBox(string asset, string processor)
+        {
+            var pipeline = new PipelineBuild(BaseDirectory, new[] { typeof(BelvoNexModelProcessor).Assembly });
+            pipeline.Write(pipeline.Build(Path.Combine(BaseDirectory, "Content", "Models", "Placeholder.obj"), processor),
+                Path.Combine(BaseDirectory, "TestContent", asset + ".xnb"));
+        }
+
+        static void AssertBox(Vector3 min, Vector3 max, BoundingBox box)
+        {
+            Assert.Equal(new[] { min.X, min.Y, min.Z, max.X, max.Y, max.Z },
+                new[] { box.Min.X, box.Min.Y, box.Min.Z, box.Max.X, box.Max.Y, box.Max.Z }, new FloatComparer());
+        }
+
+        sealed class FloatComparer : IEqualityComparer<float>
+        {
+            public bool Equals(float x, float y) => Math.Abs(x - y) < 1e-4f;
+
+            public int GetHashCode(float value) => 0;
+        }
+
+        [Fact]
+        public void ModelEntityWorldBoundsFollowItsTagAndItsPositionAndOrientation()
+        {
+            BuildBox("TaggedBox", nameof(BelvoNexModelProcessor));
+            ModelEntity entity = null;
+            GameRunner.Run(new SceneGame(scene => entity = new ModelEntity("TaggedBox", new ContentManager(scene.Services, "TestContent"),
+                scene.Renderer, new Vector3(10, 0, 0), Quaternion.CreateFromAxisAngle(Vector3.Up, MathHelper.PiOver4), true)), 1);
+
+            // The tag's unit box turned 45 degrees about Y reaches half its diagonal along X and Z.
+            float halfDiagonal = (float)Math.Sqrt(0.5);
+            AssertBox(new Vector3(10 - halfDiagonal, -0.5f, -halfDiagonal), new Vector3(10 + halfDiagonal, 0.5f, halfDiagonal), entity.WorldBoundary);
+
+            entity.Position = new Vector3(0, 5, 0);
+            entity.Orientation = Quaternion.Identity;
+            AssertBox(new Vector3(-0.5f, 4.5f, -0.5f), new Vector3(0.5f, 5.5f, 0.5f), entity.WorldBoundary);
+        }
+
+        [Fact]
+        public void ModelWithoutTagIsBoundedByItsMeshSpheres()
+        {
+            BuildBox("PlainBox", "ModelProcessor");
+            MeshEntity entity = null;
+            GameRunner.Run(new SceneGame(scene => entity = new MeshEntity("PlainBox", new ContentManager(scene.Services, "TestContent"),
+                scene.Services, new Vector3(0, 0, -3), Quaternion.Identity)), 1);
+
+            // The mesh's sphere passes through the box's corners.
+            float radius = (float)Math.Sqrt(0.75);
+            Assert.Null(entity.Model.Tag);
+            AssertBox(new Vector3(-radius, -radius, -3 - radius), new Vector3(radius, radius, -3 + radius), entity.WorldBoundary);
+        }
+
+        [Fact]
+        public void ParticleSystemEmitsAtItsRateFollowsItsPositionAndRetiresParticlesAfterTheirLifetime()
+        {
+            var drawn = new List<(int Count, ParticleVertex[] Live, float Now)>();
+            GameRunner.Run(new SceneGame(scene =>
+            {
+                var settings = new ParticleSystemSettings { MaxParticles = 100, LifeTime = 1, ParticlesPerSecond = 20, MinStartVelocity = Vector3.Up, MaxStartVelocity = Vector3.Up };
+                var system = new ParticleSystem(Vector3.Zero, settings, new SinglePointEmitter(), scene.Renderer);
+                var context = new RenderPassContext(scene.Viewer, new List<Entity>(), new List<VisualEffect> { system }, scene.Sector);
+                // The drawn particles are the youngest of those uploaded, which their velocity marks.
+                scene.Device.DrawCallMade += call =>
+                {
+                    if (call.PrimitiveType == PrimitiveType.PointList)
+                    {
+                        var slots = new ParticleVertex[settings.MaxParticles];
+                        call.VertexBuffer.GetData(slots);
+                        drawn.Add((call.PrimitiveCount, slots.Where(p => p.Velocity == Vector3.Up).OrderByDescending(p => p.CreationTime).Take(call.PrimitiveCount).ToArray(),
+                            (float)call.Effect.Parameters["CurrentTime"].Value));
+                    }
+                };
+
+                // Drawn at 0.5 s and 1.5 s at the origin, then at 3 s, 1.5 s after a move.
+                TimeSpan step = TimeSpan.FromSeconds(0.02), total = TimeSpan.Zero;
+                foreach (int steps in new[] { 25, 50, 75 })
+                {
+                    if (steps == 75)
+                    {
+                        system.Position = new Vector3(5, 0, 0);
+                    }
+
+                    for (int i = 0; i < steps; i++)
+                    {
+                        total += step;
+                        system.Update(new GameTime(total, step, total, step));
+                    }
+
+                    scene.Renderer.TransparentPassProvider.Perform(context);
+                }
+            }), 1);
+
+            // 20 a second: 10 after half a second, then the 20 of the last second, older ones retired.
+            Assert.Equal(3, drawn.Count);
+            Assert.InRange(drawn[0].Count, 9, 10);
+            Assert.InRange(drawn[1].Count, 19, 20);
+            Assert.InRange(drawn[2].Count, 19, 20);
+            Assert.All(drawn[0].Live.Concat(drawn[1].Live), p => Assert.Equal(Vector3.Zero, p.Position));
+            Assert.All(drawn[2].Live, p => Assert.Equal(new Vector3(5, 0, 0), p.Position));
+            Assert.All(drawn, d => Assert.All(d.Live, p => Assert.InRange(d.Now - p.CreationTime, 0, 1)));
+        }
+
+        [Theory]
+        [InlineData(0, 5, 0, true)]
+        [InlineData(0, 0.5f, 3, true)]
+        [InlineData(0, -0.5f, 0, false)]
+        [InlineData(0, 9.6f, 0, false)]
+        [InlineData(5, 5, 0, false)]
+        [InlineData(20, 5, 0, false)]
+        public void LightShaftAffectsExactlyTheVolumeOfItsSpot(float x, float y, float z, bool affected)
+        {
+            using (var game = new Game())
+            {
+                // Down from (0, 10, 0), 1 to 10 units, 45 degrees wide: it reaches 4.14 from the axis at y = 0.
+                var spot = new Spot(new Vector3(0, 10, 0), Vector3.Down, MathHelper.PiOver4, 1, 10);
+                var sector = new SimpleSector(new BoundingBox(new Vector3(-100), new Vector3(100)));
+                sector.VisualEffects.Add(new LightShaft(new Renderer(game), spot));
+                var center = new Vector3(x, y, z);
+                var effects = new List<VisualEffect>();
+
+                sector.GetVisualEffectsAffectingVolume(new BoundingBox(center - new Vector3(0.25f), center + new Vector3(0.25f)), effects);
+                Assert.Equal(affected, effects.Count == 1);
+                sector.GetVisualEffectsAffectingVolume(new BoundingSphere(center, 0.25f), effects);
+                Assert.Equal(affected, effects.Count == 1);
+
+                // The shaft follows its spot.
+                spot.Position += new Vector3(20, 0, 0);
+                sector.GetVisualEffectsAffectingVolume(new BoundingSphere(center + new Vector3(20, 0, 0), 0.25f), effects);
+                Assert.Equal(affected, effects.Count == 1);
+            }
+        }
+
+        [Fact]
+        public void FilterChainRunsOnlyTheEnabledFiltersInOrder()
+        {
+            var applied = new List<string>();
+            GameRunner.Run(new SceneGame(scene =>
+            {
+                var filters = new PostprocessFilter[] { new BloomFilter(scene.Renderer), new ColorToGrayScaleFilter(scene.Renderer), new RadialBlurFilter(scene.Renderer),
+                    new HorizontalGaussianBlurFilter(scene.Renderer), new VerticalGaussianBlurFilter(scene.Renderer) };
+                filters[1].Enabled = filters[3].Enabled = false;
+                foreach (PostprocessFilter filter in filters)
+                {
+                    scene.View.PostprocessingFilters.Add(filter);
+                }
+
+                // A filter's result is drawn into the view's target; a blur's offsets tell its direction.
+                RenderTarget2D viewTarget = ((RenderTarget2DHolder)scene.View.RenderTarget).Target;
+                scene.Device.DrawCallMade += call =>
+                {
+                    if (call.RenderTarget == viewTarget && call.Technique == PostprocessFilter.RenderResultsTechniqueName)
+                    {
+                        EffectParameterCollection parameters = call.Effect.Parameters;
+                        applied.Add(parameters["BrightPassResult"] != null ? "bloom" : parameters["BlurStep"] != null ? "radial"
+                            : parameters["Offsets"] == null ? "grayscale" : ((Vector2[])parameters["Offsets"].Value)[1].X == 0 ? "vertical" : "horizontal");
+                    }
+                };
+            }), 1);
+
+            Assert.Equal(new[] { "bloom", "radial", "vertical" }, applied);
+        }
+    }
+}
