@@ -152,9 +152,11 @@ namespace BelvoNex.Tests
                 sector.GetVisualEffectsAffectingVolume(new BoundingSphere(center, 0.25f), effects);
                 Assert.Equal(affected, effects.Count == 1);
 
-                // The shaft follows its spot.
+                // The shaft follows its spot; seen through a frustum around the moved centre.
                 spot.Position += new Vector3(20, 0, 0);
-                sector.GetVisualEffectsAffectingVolume(new BoundingSphere(center + new Vector3(20, 0, 0), 0.25f), effects);
+                center += new Vector3(20, 0, 0);
+                sector.GetVisualEffectsAffectingVolume(new BoundingFrustum(Matrix.CreateLookAt(center + Vector3.Backward, center, Vector3.Up)
+                    * Matrix.CreateOrthographicOffCenter(-0.25f, 0.25f, -0.25f, 0.25f, 0.75f, 1.25f)), effects);
                 Assert.Equal(affected, effects.Count == 1);
             }
         }
