@@ -26,7 +26,7 @@ namespace BelvoNex.Tests
         static readonly string BaseDirectory = AppDomain.CurrentDomain.BaseDirectory;
 
         /// <summary>
-        /// Builds the placeholder model (a unit box about the origin) into TestContent/<paramref name="asset"/>.
+        /// Builds the placeholder model (a 50 x 1 x 50 slab about the origin) into TestContent/<paramref name="asset"/>.
         /// </summary>
         static void BuildBox(string asset, string processor)
         {
@@ -56,13 +56,13 @@ namespace BelvoNex.Tests
             GameRunner.Run(new SceneGame(scene => entity = new ModelEntity("TaggedBox", new ContentManager(scene.Services, "TestContent"),
                 scene.Renderer, new Vector3(10, 0, 0), Quaternion.CreateFromAxisAngle(Vector3.Up, MathHelper.PiOver4), true)), 1);
 
-            // The tag's unit box turned 45 degrees about Y reaches half its diagonal along X and Z.
-            float halfDiagonal = (float)Math.Sqrt(0.5);
+            // The tag's slab turned 45 degrees about Y reaches half its diagonal along X and Z.
+            float halfDiagonal = 25 * (float)Math.Sqrt(2);
             AssertBox(new Vector3(10 - halfDiagonal, -0.5f, -halfDiagonal), new Vector3(10 + halfDiagonal, 0.5f, halfDiagonal), entity.WorldBoundary);
 
             entity.Position = new Vector3(0, 5, 0);
             entity.Orientation = Quaternion.Identity;
-            AssertBox(new Vector3(-0.5f, 4.5f, -0.5f), new Vector3(0.5f, 5.5f, 0.5f), entity.WorldBoundary);
+            AssertBox(new Vector3(-25, 4.5f, -25), new Vector3(25, 5.5f, 25), entity.WorldBoundary);
         }
 
         [Fact]
@@ -74,7 +74,7 @@ namespace BelvoNex.Tests
                 scene.Services, new Vector3(0, 0, -3), Quaternion.Identity)), 1);
 
             // The mesh's sphere passes through the box's corners.
-            float radius = (float)Math.Sqrt(0.75);
+            float radius = (float)Math.Sqrt(1250.25);
             Assert.Null(entity.Model.Tag);
             AssertBox(new Vector3(-radius, -radius, -3 - radius), new Vector3(radius, radius, -3 + radius), entity.WorldBoundary);
         }

@@ -68,6 +68,9 @@ namespace Microsoft.Xna.Framework
             if (this.GraphicsDevice != null)
             {
                 this.ApplyWindowSize();
+                // Mono's window loses the keyboard focus when its border changes.
+                this.game.Window.Form.Activate();
+                this.game.Window.Form.Focus();
                 this.DeviceResetting?.Invoke(this, EventArgs.Empty);
                 this.GraphicsDevice.Reset(this.CreatePresentationParameters());
                 this.DeviceReset?.Invoke(this, EventArgs.Empty);

@@ -1,0 +1,85 @@
+using System.Collections.Generic;
+using System.Linq;
+using BelvoNex.Engine.Graphics;
+using BelvoNex.Engine.Graphics.Postprocessing;
+using BelvoNex.Engine.World;
+using Demo;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace BelvoNex.Tests
+{
+    public class Demo1Tests
+    {
+        /// <summary>
+        /// Holds key 3 down during the second update, keeps the mouse in the window's centre (the camera
+        /// still) and collects the techniques drawn in each frame (index 0: before the first update).
+        /// </summary>
+        sealed class Player : DrawableGameComponent
+        {
+            public readonly List<List<string>> Techniques = new List<List<string>> { new List<string>() };
+
+            public Player(Game game) : base(game) { }
+
+            public override void Initialize()
+            {
+                base.Initialize();
+                GraphicsDevice.DrawCallMade += d => Techniques.Last().Add(d.Technique);
+            }
+
+            public override void Update(GameTime gameTime)
+            {
+                Techniques.Add(new List<string>());
+                Keyboard.SetKeyDown(Keys.D3, Techniques.Count == 3);
+                Mouse.SetPosition(Game.Window.ClientBounds.Width / 2, Game.Window.ClientBounds.Height / 2);
+            }
+        }
+
+        [Fact]
+        public void DemoRendersItsSceneWithShadowsUntilKey3TurnsThemOff()
+        {
+            var game = new DemoGame();
+            var player = new Player(game);
+            game.Components.Add(player);
+            var world = (IWorldManagerService)game.Services.GetService(typeof(IWorldManagerService));
+            GameRunner.Run(game, 5);
+
+            Sector sector = Assert.Single(world.Sectors);
+            View view = Assert.Single(world.Views);
+            var visible = new List<Entity>();
+            sector.GetEntitiesInVolume(view.Viewer.Frustum, visible);
+            Assert.Equal(new[] { 12, 12, 4, 3 }, new[] { sector.Entities.Count, visible.Count, sector.Lights.Count, sector.VisualEffects.Count });
+            Assert.IsType<BloomFilter>(Assert.Single(view.PostprocessingFilters));
+            Assert.All(sector.Lights, light => Assert.False(light.ProducesShadows));
+
+            // Each of the 12 visible entities goes through depth, ambient and each light; key 3 is
+            // released in the third update, so the fourth frame is the first without shadow passes.
+            Assert.Equal(12, player.Techniques[1].Count(t => t == "GenerateDepth"));
+            Assert.Equal(new[] { "GenerateDepth", "Ambient", "PointLight_PrePass", "ShadowSceneInfo", "PointLight_Shadows", "DirectionalLight_Shadows", "Transparent", "BrightPass", "RenderResults" },
+                player.Techniques[3].Distinct());
+            Assert.Equal(new[] { "GenerateDepth", "Ambient", "PointLight_PrePass", "PointLight", "DirectionalLight", "Transparent", "BrightPass", "RenderResults" },
+                player.Techniques[4].Distinct());
+        }
+
+        [Theory]
+        [InlineData(false, "Ambient_ati")]
+        [InlineData(true, "Ambient_nvidia")]
+        public void VendorSelectorTakesTheVariantWhereDeclaredAndTheBaseTechniqueElsewhere(bool nvidia, string variant)
+        {
+            BoxEntity withVariant = null, withoutVariant = null;
+            List<DrawCall> draws = GameRunner.Run(new SceneGame(scene =>
+            {
+                scene.Renderer.TechniqueSelector = nvidia ? new NVidiaTechniqueSelector() : (ITechniqueSelector)new ATITechniqueSelector();
+                withVariant = new BoxEntity(Vector3.Zero, new Effect(scene.Device, "technique Ambient { pass P0 { } } technique " + variant + " { pass P0 { } }"));
+                withoutVariant = new BoxEntity(Vector3.Zero, new Effect(scene.Device, "technique Ambient { pass P0 { } }"));
+                scene.Sector.RegisterEntity(withVariant);
+                scene.Sector.RegisterEntity(withoutVariant);
+            }), 1);
+
+            Assert.Equal(new[] { variant }, draws.Where(d => d.VertexBuffer == withVariant.VertexBuffer).Select(d => d.Technique));
+            Assert.Equal(new[] { "Ambient" }, draws.Where(d => d.VertexBuffer == withoutVariant.VertexBuffer).Select(d => d.Technique));
+        }
+    }
+}
