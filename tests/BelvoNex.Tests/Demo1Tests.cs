@@ -13,36 +13,11 @@ namespace BelvoNex.Tests
 {
     public class Demo1Tests
     {
-        /// <summary>
-        /// Holds key 3 down during the second update, keeps the mouse in the window's centre (the camera
-        /// still) and collects the techniques drawn in each frame (index 0: before the first update).
-        /// </summary>
-        sealed class Player : DrawableGameComponent
-        {
-            public readonly List<List<string>> Techniques = new List<List<string>> { new List<string>() };
-
-            public Player(Game game) : base(game) { }
-
-            public override void Initialize()
-            {
-                base.Initialize();
-                GraphicsDevice.DrawCallMade += d => Techniques.Last().Add(d.Technique);
-            }
-
-            public override void Update(GameTime gameTime)
-            {
-                Techniques.Add(new List<string>());
-                Keyboard.SetKeyDown(Keys.D3, Techniques.Count == 3);
-                Mouse.SetPosition(Game.Window.ClientBounds.Width / 2, Game.Window.ClientBounds.Height / 2);
-            }
-        }
-
         [Fact]
         public void DemoRendersItsSceneWithShadowsUntilKey3TurnsThemOff()
         {
             var game = new DemoGame();
-            var player = new Player(game);
-            game.Components.Add(player);
+            var player = new KeyPlayer(game, Keys.D3);
             var world = (IWorldManagerService)game.Services.GetService(typeof(IWorldManagerService));
             GameRunner.Run(game, 5);
 
@@ -56,11 +31,11 @@ namespace BelvoNex.Tests
 
             // Each of the 12 visible entities goes through depth, ambient and each light; key 3 is
             // released in the third update, so the fourth frame is the first without shadow passes.
-            Assert.Equal(12, player.Techniques[1].Count(t => t == "GenerateDepth"));
+            Assert.Equal(12, player.Frames[1].Count(d => d.Technique == "GenerateDepth"));
             Assert.Equal(new[] { "GenerateDepth", "Ambient", "PointLight_PrePass", "ShadowSceneInfo", "PointLight_Shadows", "DirectionalLight_Shadows", "Transparent", "BrightPass", "RenderResults" },
-                player.Techniques[3].Distinct());
+                player.Frames[3].Select(d => d.Technique).Distinct());
             Assert.Equal(new[] { "GenerateDepth", "Ambient", "PointLight_PrePass", "PointLight", "DirectionalLight", "Transparent", "BrightPass", "RenderResults" },
-                player.Techniques[4].Distinct());
+                player.Frames[4].Select(d => d.Technique).Distinct());
         }
 
         [Theory]

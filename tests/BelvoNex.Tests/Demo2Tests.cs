@@ -17,36 +17,11 @@ namespace BelvoNex.Tests
 {
     public class Demo2Tests
     {
-        /// <summary>
-        /// Holds key 2 down during the second update, keeps the mouse in the window's centre and
-        /// collects the draw calls of each frame (index 0: before the first update).
-        /// </summary>
-        sealed class Player : DrawableGameComponent
-        {
-            public readonly List<List<DrawCall>> Frames = new List<List<DrawCall>> { new List<DrawCall>() };
-
-            public Player(Game game) : base(game) { }
-
-            public override void Initialize()
-            {
-                base.Initialize();
-                GraphicsDevice.DrawCallMade += d => Frames.Last().Add(d);
-            }
-
-            public override void Update(GameTime gameTime)
-            {
-                Frames.Add(new List<DrawCall>());
-                Keyboard.SetKeyDown(Keys.D2, Frames.Count == 3);
-                Mouse.SetPosition(Game.Window.ClientBounds.Width / 2, Game.Window.ClientBounds.Height / 2);
-            }
-        }
-
         [Fact]
         public void DemoRendersItsSceneAndKey2AddsBothGaussianBlurs()
         {
             var game = new DemoGame();
-            var player = new Player(game);
-            game.Components.Add(player);
+            var player = new KeyPlayer(game, Keys.D2);
             var world = (IWorldManagerService)game.Services.GetService(typeof(IWorldManagerService));
             GameRunner.Run(game, 5);
 

@@ -6,6 +6,7 @@ using BelvoNex.Engine.World;
 using BelvoNex.Engine.World.Sectors;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
 
 namespace BelvoNex.Tests
 {
@@ -99,6 +100,37 @@ namespace BelvoNex.Tests
             View = new View(Viewer, new BackBufferHolder(Device, Device.DepthStencilBuffer));
             World.Views.Add(View);
             buildScene(this);
+        }
+    }
+
+    /// <summary>
+    /// Plays a demo: holds a key down during the second update, keeps the mouse in the window's centre
+    /// (the camera still) and collects the draw calls of each frame (index 0: before the first update).
+    /// </summary>
+    sealed class KeyPlayer : DrawableGameComponent
+    {
+        readonly Keys key;
+
+        public readonly List<List<DrawCall>> Frames = new List<List<DrawCall>> { new List<DrawCall>() };
+
+        public KeyPlayer(Game game, Keys key)
+            : base(game)
+        {
+            this.key = key;
+            game.Components.Add(this);
+        }
+
+        public override void Initialize()
+        {
+            base.Initialize();
+            GraphicsDevice.DrawCallMade += d => Frames[Frames.Count - 1].Add(d);
+        }
+
+        public override void Update(GameTime gameTime)
+        {
+            Frames.Add(new List<DrawCall>());
+            Keyboard.SetKeyDown(key, Frames.Count == 3);
+            Mouse.SetPosition(Game.Window.ClientBounds.Width / 2, Game.Window.ClientBounds.Height / 2);
         }
     }
 }
