@@ -112,7 +112,7 @@ namespace BelvoNex.Engine.World
         }
 
         /// <summary>
-        /// No duplicate check here; a manager added twice would be queried twice.
+        /// No duplicate check here; the unique collection refuses a manager added twice.
         /// </summary>
         internal void OnSpatialManagerRegister(SpatialManager spatialManager)
         {
