@@ -22,13 +22,12 @@
 //   Texture2DReader: int32 SurfaceFormat, int32 width, int32 height, int32 levelCount,
 //     width*height*4 bytes R,G,B,A of level 0, top row first
 //   EffectReader: int32 byteCount, the UTF-8 text of the .fx file (its declarations are parsed, below)
-//   BasicEffectReader: object Texture (Texture2D or null), Vector3 DiffuseColor, float Alpha
+//   BasicEffectReader: object Texture (Texture2D or null), Vector3 DiffuseColor
 //   EffectMaterialReader: object Effect (an EffectReader record), 7-bit int count, count x (string
 //     parameterName, object value); a value (Texture2D, float, int, bool, Vector2/3/4, Matrix, string)
 //     is set on the parameter of that name when the effect declares it, others are ignored
-//   SpriteFontReader: string fontName, float size (points), int32 style (System.Drawing.FontStyle bits),
-//     float spacing, int32 lineSpacing
-//   ModelReader: int32 boneCount, boneCount x (string name, Matrix transform, int32 parentIndex or -1);
+//   SpriteFontReader: string fontName, float size (points), int32 style (System.Drawing.FontStyle bits)
+//   ModelReader: int32 boneCount, boneCount x (string name, Matrix transform, int32 parentIndex or -1), parents first;
 //     int32 meshCount, meshCount x (string name, int32 parentBoneIndex, Vector3 sphereCenter,
 //       float sphereRadius, int32 vertexByteCount, the vertex bytes, int32 indexCount, indexCount x int16,
 //       int32 partCount, partCount x (int32 streamOffset, baseVertex, numVertices, startIndex,
@@ -36,7 +35,7 @@
 //         int32 VertexElementFormat, int32 VertexElementMethod, int32 VertexElementUsage, byte usageIndex),
 //         object effect (EffectMaterialReader or BasicEffectReader record), object tag),
 //       object tag);
-//     int32 rootBoneIndex, object tag
+//     object tag
 // Effect files (.fx, declarations only): // and /* */ comments ignored;
 //   parameter: [uniform|shared|static|const]* TYPE NAME ['[' N ']'] [':' SEMANTIC] ['=' ...] ';'
 //     TYPE: bool int float float2 float3 float4 float4x4 float3x3 float4x3 texture texture2D texture3D
@@ -101,17 +100,13 @@ namespace Microsoft.Xna.Framework.Content
 
         public Vector4 ReadVector4() => new Vector4(this.ReadSingle(), this.ReadSingle(), this.ReadSingle(), this.ReadSingle());
 
-        public Matrix ReadMatrix()
-        {
-            float[] m = new float[16];
-            for (int i = 0; i < 16; i++)
-            {
-                m[i] = this.ReadSingle();
-            }
-            return new Matrix(m[0], m[1], m[2], m[3], m[4], m[5], m[6], m[7], m[8], m[9], m[10], m[11], m[12], m[13], m[14], m[15]);
-        }
+        public Matrix ReadMatrix() => new Matrix(
+            this.ReadSingle(), this.ReadSingle(), this.ReadSingle(), this.ReadSingle(),
+            this.ReadSingle(), this.ReadSingle(), this.ReadSingle(), this.ReadSingle(),
+            this.ReadSingle(), this.ReadSingle(), this.ReadSingle(), this.ReadSingle(),
+            this.ReadSingle(), this.ReadSingle(), this.ReadSingle(), this.ReadSingle());
 
-        public Color ReadColor() => Surface.FromRgba(this.ReadByte(), this.ReadByte(), this.ReadByte(), this.ReadByte());
+        public Color ReadColor() => new Color(this.ReadByte(), this.ReadByte(), this.ReadByte(), this.ReadByte());
 
         internal int ReadCount() => this.Read7BitEncodedInt();
 

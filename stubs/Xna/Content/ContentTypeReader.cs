@@ -17,14 +17,9 @@ namespace Microsoft.Xna.Framework.Content
         /// <summary>Creates the reader named "Type.Name, Assembly[, Version=...]" (see ContentReader.cs).</summary>
         internal static ContentTypeReader Create(string name)
         {
-            int comma = -1;
-            for (int i = 0, depth = 0; i < name.Length && comma < 0; i++)
-            {
-                depth += name[i] == '[' ? 1 : name[i] == ']' ? -1 : 0;
-                comma = name[i] == ',' && depth == 0 ? i : -1;
-            }
-            string typeName = comma < 0 ? name : name.Substring(0, comma).Trim();
-            string assemblyName = comma < 0 ? null : name.Substring(comma + 1).Split(',')[0].Trim();
+            string[] parts = name.Split(',');
+            string typeName = parts[0].Trim();
+            string assemblyName = parts.Length < 2 ? null : parts[1].Trim();
             Assembly assembly = assemblyName == null
                 ? typeof(ContentTypeReader).Assembly
                 : AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == assemblyName) ?? LoadAssembly(assemblyName);

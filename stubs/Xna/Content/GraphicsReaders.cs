@@ -22,7 +22,7 @@ namespace Microsoft.Xna.Framework.Content
             Graphics.Color[] pixels = new Graphics.Color[width * height];
             for (int i = 0; i < pixels.Length; i++)
             {
-                pixels[i] = Surface.FromRgba(rgba[4 * i], rgba[4 * i + 1], rgba[4 * i + 2], rgba[4 * i + 3]);
+                pixels[i] = new Graphics.Color(rgba[4 * i], rgba[4 * i + 1], rgba[4 * i + 2], rgba[4 * i + 3]);
             }
             Texture2D texture = new Texture2D(input.GraphicsDevice, width, height, levels, ResourceUsage.None, format);
             texture.SetData(pixels);
@@ -45,9 +45,7 @@ namespace Microsoft.Xna.Framework.Content
         {
             BasicEffect effect = new BasicEffect(input.GraphicsDevice, null);
             effect.Texture = input.ReadObject<Texture2D>();
-            effect.TextureEnabled = effect.Texture != null;
             effect.DiffuseColor = input.ReadVector3();
-            effect.Alpha = input.ReadSingle();
             return effect;
         }
     }
@@ -76,8 +74,7 @@ namespace Microsoft.Xna.Framework.Content
     {
         protected override SpriteFont Read(ContentReader input, SpriteFont existingInstance)
         {
-            Font font = new Font(input.ReadString(), input.ReadSingle(), (FontStyle)input.ReadInt32(), GraphicsUnit.Point);
-            return new SpriteFont(font, input.ReadSingle(), input.ReadInt32());
+            return new SpriteFont(new Font(input.ReadString(), input.ReadSingle(), (FontStyle)input.ReadInt32(), GraphicsUnit.Point));
         }
     }
 
@@ -127,8 +124,7 @@ namespace Microsoft.Xna.Framework.Content
                 meshes[i] = mesh;
             }
 
-            int root = input.ReadInt32();
-            return new Model(bones, meshes, root < 0 ? null : bones[root]) { Tag = input.ReadObject<object>() };
+            return new Model(bones, meshes) { Tag = input.ReadObject<object>() };
         }
 
         private ModelMeshPart ReadPart(ContentReader input, GraphicsDevice device)

@@ -17,7 +17,7 @@ namespace Microsoft.Xna.Framework
         /// <summary>Only visible components get Draw calls.</summary>
         public bool Visible { get; set; }
 
-        /// <summary>Components are drawn in ascending order, ties in the order they were added.</summary>
+        /// <summary>Components are drawn in ascending order, ties in the order they were added; sorted again only after the components change.</summary>
         public int DrawOrder { get; set; }
 
         public GraphicsDevice GraphicsDevice => this.DeviceService?.GraphicsDevice;
@@ -30,10 +30,7 @@ namespace Microsoft.Xna.Framework
         {
             base.Initialize();
             this.content.Hook(this.DeviceService);
-            if (this.GraphicsDevice != null && !this.content.Loaded)
-            {
-                this.content.Load(true);
-            }
+            this.content.Start();
         }
 
         public virtual void Draw(GameTime gameTime)
@@ -52,8 +49,7 @@ namespace Microsoft.Xna.Framework
         {
             if (disposing)
             {
-                this.content.Unload(true);
-                this.content.Unhook();
+                this.content.Stop();
             }
             base.Dispose(disposing);
         }

@@ -201,16 +201,13 @@ namespace Microsoft.Xna.Framework
                 component.Initialize();
             }
             this.initialized = true;
-            if (this.GraphicsDevice != null && !this.content.Loaded)
-            {
-                this.content.Load(true);
-            }
+            this.content.Start();
         }
 
-        /// <summary>Updates the enabled components by UpdateOrder.</summary>
+        /// <summary>Updates the enabled components in the order they were added.</summary>
         protected virtual void Update(GameTime gameTime)
         {
-            foreach (GameComponent component in this.Components.OfType<GameComponent>().OrderBy(c => c.UpdateOrder).ToArray())
+            foreach (GameComponent component in this.Components.Updatable)
             {
                 if (component.Enabled)
                 {
@@ -222,7 +219,7 @@ namespace Microsoft.Xna.Framework
         /// <summary>Draws the visible drawable components by DrawOrder.</summary>
         protected virtual void Draw(GameTime gameTime)
         {
-            foreach (DrawableGameComponent component in this.Components.OfType<DrawableGameComponent>().OrderBy(c => c.DrawOrder).ToArray())
+            foreach (DrawableGameComponent component in this.Components.Drawable)
             {
                 if (component.Visible)
                 {
@@ -266,8 +263,7 @@ namespace Microsoft.Xna.Framework
                 return;
             }
             this.disposed = true;
-            this.content.Unload(true);
-            this.content.Unhook();
+            this.content.Stop();
             foreach (IDisposable component in this.Components.OfType<IDisposable>().ToArray())
             {
                 component.Dispose();

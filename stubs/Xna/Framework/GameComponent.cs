@@ -21,9 +21,6 @@ namespace Microsoft.Xna.Framework
         /// <summary>Only enabled components get Update calls.</summary>
         public bool Enabled { get; set; }
 
-        /// <summary>Components are updated in ascending order, ties in the order they were added.</summary>
-        public int UpdateOrder { get; set; }
-
         public virtual void Initialize()
         {
         }

@@ -70,7 +70,7 @@ namespace Microsoft.Xna.Framework
                 {
                     this.screen = this.CreateGraphics();
                 }
-                backBuffer.DrawOn(this.screen, new System.Drawing.Rectangle(0, 0, backBuffer.Width, backBuffer.Height), Graphics.Color.White);
+                this.DrawPresented(this.screen);
             }
         }
 
@@ -78,7 +78,7 @@ namespace Microsoft.Xna.Framework
         {
             if (this.presented != null)
             {
-                this.presented.DrawOn(e.Graphics, new System.Drawing.Rectangle(0, 0, this.presented.Width, this.presented.Height), Graphics.Color.White);
+                this.DrawPresented(e.Graphics);
             }
         }
 
@@ -116,6 +116,9 @@ namespace Microsoft.Xna.Framework
             }
             base.Dispose(disposing);
         }
+
+        private void DrawPresented(System.Drawing.Graphics graphics)
+            => this.presented.DrawOn(graphics, new System.Drawing.Rectangle(0, 0, this.presented.Width, this.presented.Height), Graphics.Color.White);
 
         private void ReleaseScreen()
         {

@@ -10,14 +10,13 @@ namespace Microsoft.Xna.Framework
         private readonly Action<bool> load;
         private readonly Action<bool> unload;
         private IGraphicsDeviceService service;
+        private bool loaded;
 
         public GraphicsContentLifetime(Action<bool> load, Action<bool> unload)
         {
             this.load = load;
             this.unload = unload;
         }
-
-        public bool Loaded { get; private set; }
 
         /// <summary>Created: load all; resetting: unload(false); reset: load(false); disposing: unload all.</summary>
         public void Hook(IGraphicsDeviceService deviceService)
@@ -33,8 +32,19 @@ namespace Microsoft.Xna.Framework
             deviceService.DeviceDisposing += this.OnDisposing;
         }
 
-        public void Unhook()
+        /// <summary>Loads all content if the hooked service has a device and nothing is loaded.</summary>
+        public void Start()
         {
+            if (this.service?.GraphicsDevice != null && !this.loaded)
+            {
+                this.Load(true);
+            }
+        }
+
+        /// <summary>Unloads all content and unhooks the service.</summary>
+        public void Stop()
+        {
+            this.Unload(true);
             if (this.service != null)
             {
                 this.service.DeviceCreated -= this.OnCreated;
@@ -45,17 +55,17 @@ namespace Microsoft.Xna.Framework
             }
         }
 
-        public void Load(bool all)
+        private void Load(bool all)
         {
             this.load(all);
-            this.Loaded = true;
+            this.loaded = true;
         }
 
-        public void Unload(bool all)
+        private void Unload(bool all)
         {
-            if (this.Loaded)
+            if (this.loaded)
             {
-                this.Loaded = !all;
+                this.loaded = !all;
                 this.unload(all);
             }
         }
@@ -66,7 +76,7 @@ namespace Microsoft.Xna.Framework
 
         private void OnReset(object sender, EventArgs e)
         {
-            if (this.Loaded)
+            if (this.loaded)
             {
                 this.load(false);
             }

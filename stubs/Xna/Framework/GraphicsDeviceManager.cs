@@ -67,12 +67,12 @@ namespace Microsoft.Xna.Framework
             this.IsFullScreen = !this.IsFullScreen;
             if (this.GraphicsDevice != null)
             {
-                this.ApplyWindowSize();
+                PresentationParameters parameters = this.ApplyWindowSize();
                 // Mono's window loses the keyboard focus when its border changes.
                 this.game.Window.Form.Activate();
                 this.game.Window.Form.Focus();
                 this.DeviceResetting?.Invoke(this, EventArgs.Empty);
-                this.GraphicsDevice.Reset(this.CreatePresentationParameters());
+                this.GraphicsDevice.Reset(parameters);
                 this.DeviceReset?.Invoke(this, EventArgs.Empty);
             }
         }
@@ -81,8 +81,7 @@ namespace Microsoft.Xna.Framework
         {
             if (this.GraphicsDevice == null)
             {
-                this.ApplyWindowSize();
-                this.GraphicsDevice = new GraphicsDevice(this.CreatePresentationParameters(), this.game.Window.Form);
+                this.GraphicsDevice = new GraphicsDevice(this.ApplyWindowSize(), this.game.Window.Form);
                 this.DeviceCreated?.Invoke(this, EventArgs.Empty);
             }
         }
@@ -98,26 +97,22 @@ namespace Microsoft.Xna.Framework
             }
         }
 
-        private void ApplyWindowSize()
+        /// <summary>Sizes the window (borderless over the screen in full screen) and gives the device parameters of that size.</summary>
+        private PresentationParameters ApplyWindowSize()
         {
             Form form = this.game.Window.Form;
+            Size size = new Size(this.PreferredBackBufferWidth, this.PreferredBackBufferHeight);
             if (this.IsFullScreen)
             {
                 form.FormBorderStyle = FormBorderStyle.None;
                 form.Bounds = Screen.PrimaryScreen.Bounds;
+                size = Screen.PrimaryScreen.Bounds.Size;
             }
             else
             {
                 form.FormBorderStyle = FormBorderStyle.FixedSingle;
-                form.ClientSize = new Size(this.PreferredBackBufferWidth, this.PreferredBackBufferHeight);
+                form.ClientSize = size;
             }
-        }
-
-        private PresentationParameters CreatePresentationParameters()
-        {
-            Size size = this.IsFullScreen
-                ? Screen.PrimaryScreen.Bounds.Size
-                : new Size(this.PreferredBackBufferWidth, this.PreferredBackBufferHeight);
             return new PresentationParameters
             {
                 BackBufferWidth = size.Width,

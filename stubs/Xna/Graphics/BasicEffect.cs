@@ -5,8 +5,7 @@ namespace Microsoft.Xna.Framework.Graphics
     public class BasicEffect : Effect
     {
         private const string Declarations =
-            "float4x4 World; float4x4 View; float4x4 Projection; texture Texture; bool TextureEnabled; "
-            + "float3 DiffuseColor; float Alpha; technique BasicEffect { pass P0 { } }";
+            "float4x4 World; float4x4 View; float4x4 Projection; texture Texture; float3 DiffuseColor; technique BasicEffect { pass P0 { } }";
 
         /// <summary>The pool is not used.</summary>
         public BasicEffect(GraphicsDevice graphicsDevice, EffectPool effectPool)
@@ -14,8 +13,6 @@ namespace Microsoft.Xna.Framework.Graphics
         {
             this.World = this.View = this.Projection = Matrix.Identity;
             this.DiffuseColor = Vector3.One;
-            this.Alpha = 1;
-            this.TextureEnabled = false;
         }
 
         private BasicEffect(GraphicsDevice graphicsDevice, BasicEffect cloneSource)
@@ -31,11 +28,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public Texture2D Texture { get => this.Get<Texture2D>("Texture"); set => this.Parameters["Texture"].SetValue(value); }
 
-        public bool TextureEnabled { get => this.Get<bool>("TextureEnabled"); set => this.Parameters["TextureEnabled"].SetValue(value); }
-
         public Vector3 DiffuseColor { get => this.Get<Vector3>("DiffuseColor"); set => this.Parameters["DiffuseColor"].SetValue(value); }
-
-        public float Alpha { get => this.Get<float>("Alpha"); set => this.Parameters["Alpha"].SetValue(value); }
 
         public override Effect Clone(GraphicsDevice device) => new BasicEffect(device, this);
 

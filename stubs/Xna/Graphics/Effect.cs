@@ -17,7 +17,7 @@ namespace Microsoft.Xna.Framework.Graphics
             @"^((bool|int|uint|half|float|double)([1-4](x[1-4])?)?|matrix|vector|string|texture(1D|2D|3D|CUBE)?)$", RegexOptions.IgnoreCase);
         private static readonly string[] Modifiers = { "uniform", "shared", "static", "const", "extern", "volatile" };
 
-        private RenderState.State? savedState;
+        private StateBlock savedState;
 
         /// <summary>An effect declaring what the effect file's text declares (see
         /// ContentReader.cs for the grammar read).</summary>
@@ -55,17 +55,14 @@ namespace Microsoft.Xna.Framework.Graphics
         /// <summary>SaveState: End puts back the render state that Begin found.</summary>
         public void Begin(SaveStateMode saveStateMode)
         {
-            this.savedState = saveStateMode == SaveStateMode.SaveState ? this.GraphicsDevice.RenderState.Values : (RenderState.State?)null;
+            this.savedState = saveStateMode == SaveStateMode.SaveState ? new StateBlock(this.GraphicsDevice) : null;
             this.GraphicsDevice.ActiveEffect = this;
         }
 
         public void End()
         {
-            if (this.savedState.HasValue)
-            {
-                this.GraphicsDevice.RenderState.Values = this.savedState.Value;
-                this.savedState = null;
-            }
+            this.savedState?.Apply();
+            this.savedState = null;
             if (this.GraphicsDevice.ActiveEffect == this)
             {
                 this.GraphicsDevice.ActiveEffect = null;
@@ -104,8 +101,8 @@ namespace Microsoft.Xna.Framework.Graphics
                     continue;
                 }
 
-                // A statement runs to a ';', or to the '}' closing a block that has no '=' before it
-                // (a function or struct body).
+                // A statement runs to a ';' or to the '}' closing a block (a function or struct body, an
+                // initializer); a ';' after such a block is an empty statement.
                 List<string> statement = new List<string>();
                 for (int depth = 0; i < tokens.Count; )
                 {
@@ -116,7 +113,7 @@ namespace Microsoft.Xna.Framework.Graphics
                     }
                     statement.Add(token);
                     depth += token == "{" ? 1 : token == "}" ? -1 : 0;
-                    if (token == "}" && depth == 0 && !statement.Contains("="))
+                    if (token == "}" && depth == 0)
                     {
                         break;
                     }

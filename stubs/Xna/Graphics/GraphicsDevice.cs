@@ -56,8 +56,6 @@ namespace Microsoft.Xna.Framework.Graphics
             ? this.backBuffer
             : (this.renderTargets[0] as RenderTarget2D)?.GetTexture().Surface;
 
-        internal RenderTarget GetRenderTarget(int index) => this.renderTargets[index];
-
         /// <summary>A new back buffer of the parameters' size; targets and viewport go back to it.</summary>
         internal void Reset(PresentationParameters presentationParameters)
         {
@@ -83,8 +81,7 @@ namespace Microsoft.Xna.Framework.Graphics
                 this.Viewport = new Viewport
                 {
                     Width = target?.Width ?? this.PresentationParameters.BackBufferWidth,
-                    Height = target?.Height ?? this.PresentationParameters.BackBufferHeight,
-                    MaxDepth = 1
+                    Height = target?.Height ?? this.PresentationParameters.BackBufferHeight
                 };
             }
         }
@@ -184,15 +181,10 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public VertexBuffer VertexBuffer { get; private set; }
 
-        public int OffsetInBytes { get; private set; }
-
-        public int VertexStride { get; private set; }
-
+        /// <summary>Keeps the buffer only.</summary>
         public void SetSource(VertexBuffer vertexBuffer, int offsetInBytes, int vertexStride)
         {
             this.VertexBuffer = vertexBuffer;
-            this.OffsetInBytes = offsetInBytes;
-            this.VertexStride = vertexStride;
         }
     }
 

@@ -7,22 +7,19 @@ namespace Microsoft.Xna.Framework.Graphics
 {
     public sealed class Model
     {
-        internal Model(IList<ModelBone> bones, IList<ModelMesh> meshes, ModelBone root)
+        internal Model(IList<ModelBone> bones, IList<ModelMesh> meshes)
         {
             this.Bones = new ModelBoneCollection(bones);
             this.Meshes = new ModelMeshCollection(meshes);
-            this.Root = root;
         }
 
         public ModelBoneCollection Bones { get; }
 
         public ModelMeshCollection Meshes { get; }
 
-        public ModelBone Root { get; }
-
         public object Tag { get; set; }
 
-        /// <summary>Each bone's transform composed with its ancestors' (bone first, root last).</summary>
+        /// <summary>Each bone's transform composed with its parent's absolute one; bones come parents first.</summary>
         public void CopyAbsoluteBoneTransformsTo(Matrix[] destinationBoneTransforms)
         {
             if (destinationBoneTransforms == null)
@@ -33,14 +30,11 @@ namespace Microsoft.Xna.Framework.Graphics
             {
                 throw new ArgumentOutOfRangeException("destinationBoneTransforms");
             }
-            for (int i = 0; i < this.Bones.Count; i++)
+            foreach (ModelBone bone in this.Bones)
             {
-                Matrix transform = this.Bones[i].Transform;
-                for (ModelBone parent = this.Bones[i].Parent; parent != null; parent = parent.Parent)
-                {
-                    transform = transform * parent.Transform;
-                }
-                destinationBoneTransforms[i] = transform;
+                destinationBoneTransforms[bone.Index] = bone.Parent == null
+                    ? bone.Transform
+                    : bone.Transform * destinationBoneTransforms[bone.Parent.Index];
             }
         }
     }

@@ -50,7 +50,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public StencilOperation StencilPass { get => this.Values.StencilPass; set => this.Values.StencilPass = value; }
 
-        /// <summary>Every value of a render state, copied whole by state blocks and SaveState.</summary>
+        /// <summary>Every value of a render state, copied whole by state blocks.</summary>
         internal struct State
         {
             public bool AlphaBlendEnable;

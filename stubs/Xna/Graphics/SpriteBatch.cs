@@ -13,7 +13,7 @@ namespace Microsoft.Xna.Framework.Graphics
     public class SpriteBatch : GraphicsResource
     {
         private SpriteBlendMode blendMode;
-        private RenderState.State? savedState;
+        private StateBlock savedState;
         private Surface surface;
         private Bitmap bitmap;
         private System.Drawing.Graphics graphics;
@@ -35,7 +35,7 @@ namespace Microsoft.Xna.Framework.Graphics
             this.begun = true;
             this.blendMode = blendMode;
             RenderState renderState = this.GraphicsDevice.RenderState;
-            this.savedState = stateMode == SaveStateMode.SaveState ? renderState.Values : (RenderState.State?)null;
+            this.savedState = stateMode == SaveStateMode.SaveState ? new StateBlock(this.GraphicsDevice) : null;
             renderState.AlphaBlendEnable = blendMode != SpriteBlendMode.None;
             renderState.SourceBlend = blendMode == SpriteBlendMode.None ? Blend.One : Blend.SourceAlpha;
             renderState.DestinationBlend = blendMode == SpriteBlendMode.AlphaBlend ? Blend.InverseSourceAlpha
@@ -74,10 +74,7 @@ namespace Microsoft.Xna.Framework.Graphics
             }
             this.begun = false;
             this.Release();
-            if (this.savedState.HasValue)
-            {
-                this.GraphicsDevice.RenderState.Values = this.savedState.Value;
-            }
+            this.savedState?.Apply();
         }
 
         protected override void Dispose(bool disposing)

@@ -3,17 +3,11 @@ namespace Microsoft.Xna.Framework.Graphics
 {
     public sealed class SpriteFont
     {
-        internal SpriteFont(System.Drawing.Font font, float spacing, int lineSpacing)
+        internal SpriteFont(System.Drawing.Font font)
         {
             this.Font = font;
-            this.Spacing = spacing;
-            this.LineSpacing = lineSpacing;
         }
 
         internal System.Drawing.Font Font { get; }
-
-        internal float Spacing { get; }
-
-        internal int LineSpacing { get; }
     }
 }

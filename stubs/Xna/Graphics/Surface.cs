@@ -94,8 +94,7 @@ namespace Microsoft.Xna.Framework.Graphics
             int[] argb = new int[this.Width * this.Height];
             for (int i = 0; i < Math.Min(argb.Length, pixels.Length); i++)
             {
-                Color c = pixels[i];
-                argb[i] = c.A << 24 | c.R << 16 | c.G << 8 | c.B;
+                argb[i] = (int)pixels[i].PackedValue;
             }
             this.Copy(argb, ImageLockMode.WriteOnly);
         }
@@ -107,14 +106,12 @@ namespace Microsoft.Xna.Framework.Graphics
             Color[] pixels = new Color[argb.Length];
             for (int i = 0; i < argb.Length; i++)
             {
-                pixels[i] = FromRgba((byte)(argb[i] >> 16), (byte)(argb[i] >> 8), (byte)argb[i], (byte)(argb[i] >> 24));
+                pixels[i].PackedValue = (uint)argb[i];
             }
             return pixels;
         }
 
-        public static Color FromRgba(byte r, byte g, byte b, byte a) => new Color(new Vector4(r / 255f, g / 255f, b / 255f, a / 255f));
-
-        public static System.Drawing.Color ToDrawing(Color color) => System.Drawing.Color.FromArgb(color.A, color.R, color.G, color.B);
+        public static System.Drawing.Color ToDrawing(Color color) => System.Drawing.Color.FromArgb((int)color.PackedValue);
 
         public void Dispose()
         {

@@ -66,15 +66,18 @@ namespace Microsoft.Xna.Framework.Graphics
             try
             {
                 IntPtr first = handle.AddrOfPinnedObject() + startIndex * size;
-                for (int i = 0; i < elementCount; i++)
+                // Elements without gaps between them go in one copy.
+                int copies = stride == size ? Math.Min(1, elementCount) : elementCount;
+                int length = stride == size ? size * elementCount : size;
+                for (int i = 0; i < copies; i++)
                 {
                     if (toBuffer)
                     {
-                        Marshal.Copy(first + i * size, buffer, offsetInBytes + i * stride, size);
+                        Marshal.Copy(first + i * size, buffer, offsetInBytes + i * stride, length);
                     }
                     else
                     {
-                        Marshal.Copy(buffer, offsetInBytes + i * stride, first + i * size, size);
+                        Marshal.Copy(buffer, offsetInBytes + i * stride, first + i * size, length);
                     }
                 }
             }

@@ -13,6 +13,10 @@ namespace Microsoft.Xna.Framework.Graphics
             this.packedValue = argb;
         }
 
+        internal Color(byte r, byte g, byte b, byte a) : this((uint)a << 24 | (uint)r << 16 | (uint)g << 8 | b)
+        {
+        }
+
         public Color(Vector3 rgb) : this(new Vector4(rgb, 1f))
         {
         }

@@ -54,10 +54,8 @@ namespace Microsoft.Xna.Framework
         /// <summary>(x, y, z, 1) * m, without a divide by w.</summary>
         public static Vector3 Transform(Vector3 v, Matrix m)
         {
-            return new Vector3(
-                v.X * m.M11 + v.Y * m.M21 + v.Z * m.M31 + m.M41,
-                v.X * m.M12 + v.Y * m.M22 + v.Z * m.M32 + m.M42,
-                v.X * m.M13 + v.Y * m.M23 + v.Z * m.M33 + m.M43);
+            Vector4 r = Vector4.Transform(v, m);
+            return new Vector3(r.X, r.Y, r.Z);
         }
 
         /// <summary>(x, y, z, 0) * m: translation is ignored.</summary>

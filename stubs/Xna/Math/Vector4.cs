@@ -21,14 +21,7 @@ namespace Microsoft.Xna.Framework
         }
 
         /// <summary>(x, y, z, 1) * m, the homogeneous result (no divide by w).</summary>
-        public static Vector4 Transform(Vector3 v, Matrix m)
-        {
-            return new Vector4(
-                v.X * m.M11 + v.Y * m.M21 + v.Z * m.M31 + m.M41,
-                v.X * m.M12 + v.Y * m.M22 + v.Z * m.M32 + m.M42,
-                v.X * m.M13 + v.Y * m.M23 + v.Z * m.M33 + m.M43,
-                v.X * m.M14 + v.Y * m.M24 + v.Z * m.M34 + m.M44);
-        }
+        public static Vector4 Transform(Vector3 v, Matrix m) => Transform(new Vector4(v, 1f), m);
 
         /// <summary>v * m.</summary>
         public static Vector4 Transform(Vector4 v, Matrix m)

@@ -7,7 +7,5 @@ namespace Microsoft.Xna.Framework.Graphics
         public int Y { get; set; }
         public int Width { get; set; }
         public int Height { get; set; }
-        public float MinDepth { get; set; }
-        public float MaxDepth { get; set; }
     }
 }

@@ -10,7 +10,7 @@ namespace Microsoft.Xna.Framework.Content.Pipeline.Graphics
         /// <summary>In points.</summary>
         public float Size { get; set; }
 
-        /// <summary>Extra pixels between characters.</summary>
+        /// <summary>Extra pixels between characters; read from the file, not used.</summary>
         public float Spacing { get; set; }
 
         public FontStyle Style { get; set; }

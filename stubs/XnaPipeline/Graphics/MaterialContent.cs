@@ -12,7 +12,6 @@ namespace Microsoft.Xna.Framework.Content.Pipeline.Graphics
     public class BasicMaterialContent : MaterialContent
     {
         public Vector3 DiffuseColor { get; set; } = Vector3.One;
-        public float Alpha { get; set; } = 1f;
     }
 
     /// <summary>Becomes its effect at run time, with each texture and opaque value set on the parameter of that name.</summary>

@@ -36,7 +36,7 @@ namespace Microsoft.Xna.Framework.Content.Pipeline.Graphics
                     for (int x = 0; x < w; x++)
                         for (int c = 0; c < 4; c++)
                         {
-                            // An odd last row or column has no partner; it pairs with itself.
+                            // A side of 1 pairs each texel with itself; the last row or column of an odd side is left out.
                             int x0 = 2 * x, x1 = Math.Min(2 * x + 1, width - 1), y0 = 2 * y, y1 = Math.Min(2 * y + 1, height - 1);
                             int sum = source[(y0 * width + x0) * 4 + c] + source[(y0 * width + x1) * 4 + c]
                                 + source[(y1 * width + x0) * 4 + c] + source[(y1 * width + x1) * 4 + c];

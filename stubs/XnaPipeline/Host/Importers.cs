@@ -112,7 +112,7 @@ namespace Microsoft.Xna.Framework.Content.Pipeline
             return root;
         }
 
-        /// <summary>Each "newmtl" is a BasicMaterialContent: Kd, d, map_Kd as "Texture", bump or map_bump as "Bump0".</summary>
+        /// <summary>Each "newmtl" is a BasicMaterialContent: Kd, map_Kd as "Texture", bump or map_bump as "Bump0".</summary>
         private static void ImportMtl(string file, Dictionary<string, MaterialContent> materials, PipelineBuild build)
         {
             build.Dependencies.Add(file);
@@ -127,9 +127,6 @@ namespace Microsoft.Xna.Framework.Content.Pipeline
                         break;
                     case "Kd":
                         material.DiffuseColor = new Vector3(Float(f[1]), Float(f[2]), Float(f[3]));
-                        break;
-                    case "d":
-                        material.Alpha = Float(f[1]);
                         break;
                     case "map_Kd":
                     case "bump":

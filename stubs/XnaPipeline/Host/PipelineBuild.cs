@@ -14,6 +14,7 @@ namespace Microsoft.Xna.Framework.Content.Pipeline
         private readonly string workingDirectory;
         private readonly List<Assembly> assemblies;
         private readonly Dictionary<Type, ContentTypeWriter> writers;
+        private readonly ILookup<string, Type> processors;
         private readonly ContentBuildLogger logger = new ConsoleLogger();
 
         /// <param name="workingDirectory">What relative ExternalReference names resolve against.</param>
@@ -21,10 +22,12 @@ namespace Microsoft.Xna.Framework.Content.Pipeline
         {
             this.workingDirectory = workingDirectory;
             this.assemblies = new[] { typeof(PipelineBuild).Assembly }.Concat(plugins).ToList();
+            List<Type> types = this.assemblies.SelectMany(a => a.GetTypes()).Where(t => !t.IsAbstract).ToList();
             this.writers = BuiltInWriters.Create()
-                .Concat(this.Types().Where(t => t.IsDefined(typeof(ContentTypeWriterAttribute), false) && !t.IsAbstract)
+                .Concat(types.Where(t => t.IsDefined(typeof(ContentTypeWriterAttribute), false))
                     .Select(t => (ContentTypeWriter)Activator.CreateInstance(t, true)))
                 .ToDictionary(w => w.TargetType);
+            this.processors = types.Where(t => typeof(IContentProcessor).IsAssignableFrom(t)).ToLookup(t => t.Name);
         }
 
         /// <summary>Every file read since the last Clear: sources, the files they name, and built references.</summary>
@@ -65,12 +68,10 @@ namespace Microsoft.Xna.Framework.Content.Pipeline
 
         private IContentProcessor FindProcessor(string name)
         {
-            Type type = this.Types().FirstOrDefault(t => t.Name == name && !t.IsAbstract && typeof(IContentProcessor).IsAssignableFrom(t))
+            Type type = this.processors[name].FirstOrDefault()
                 ?? throw new InvalidOperationException("No processor " + name + " in the pipeline or its plug-ins.");
             return (IContentProcessor)Activator.CreateInstance(type, true);
         }
-
-        private IEnumerable<Type> Types() => this.assemblies.SelectMany(a => a.GetTypes());
 
         private sealed class ConsoleLogger : ContentBuildLogger
         {

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using Microsoft.Xna.Framework.Content.Pipeline.Graphics;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -11,14 +12,14 @@ namespace Microsoft.Xna.Framework.Content.Pipeline.Processors
 {
     public class ModelProcessor : ContentProcessor<NodeContent, ModelContent>
     {
-        private readonly Dictionary<MaterialContent, MaterialContent> materials = new Dictionary<MaterialContent, MaterialContent>();
-
         public override ModelContent Process(NodeContent input, ContentProcessorContext context)
         {
             List<ModelBoneContent> bones = new List<ModelBoneContent>();
             List<ModelMeshContent> meshes = new List<ModelMeshContent>();
-            this.materials.Clear();
-            this.AddNode(input, -1, bones, meshes, context);
+            // A material shared by several geometries is converted once.
+            Dictionary<MaterialContent, MaterialContent> materials = new Dictionary<MaterialContent, MaterialContent>();
+            AddNode(input, -1, bones, meshes,
+                m => materials.TryGetValue(m, out MaterialContent converted) ? converted : materials[m] = this.ConvertMaterial(m, context));
             return new ModelContent(bones, meshes);
         }
 
@@ -28,23 +29,23 @@ namespace Microsoft.Xna.Framework.Content.Pipeline.Processors
             return context.Convert<MaterialContent, MaterialContent>(material, typeof(MaterialProcessor).Name);
         }
 
-        private void AddNode(NodeContent node, int parentIndex, List<ModelBoneContent> bones, List<ModelMeshContent> meshes, ContentProcessorContext context)
+        private static void AddNode(NodeContent node, int parentIndex, List<ModelBoneContent> bones, List<ModelMeshContent> meshes, Func<MaterialContent, MaterialContent> convert)
         {
             int index = bones.Count;
             bones.Add(new ModelBoneContent { Name = node.Name, Transform = node.Transform, ParentIndex = parentIndex });
             MeshContent mesh = node as MeshContent;
             if (mesh != null)
-                meshes.Add(this.BuildMesh(mesh, index, context));
+                meshes.Add(BuildMesh(mesh, index, convert));
 
             foreach (NodeContent child in node.Children)
-                this.AddNode(child, index, bones, meshes, context);
+                AddNode(child, index, bones, meshes, convert);
         }
 
         /// <summary>
         /// The parts share one vertex buffer, each part's vertices at its StreamOffset, and one index buffer.
         /// A vertex is its position followed by one element per channel.
         /// </summary>
-        private ModelMeshContent BuildMesh(MeshContent mesh, int boneIndex, ContentProcessorContext context)
+        private static ModelMeshContent BuildMesh(MeshContent mesh, int boneIndex, Func<MaterialContent, MaterialContent> convert)
         {
             MemoryStream vertexData = new MemoryStream();
             BinaryWriter vertices = new BinaryWriter(vertexData);
@@ -60,7 +61,7 @@ namespace Microsoft.Xna.Framework.Content.Pipeline.Processors
                     VertexElementFormat format = (VertexElementFormat)Enum.Parse(typeof(VertexElementFormat), channel.ElementType.Name);
                     elements.Add(new VertexElement(0, offset, format, VertexElementMethod.Default,
                         (VertexElementUsage)Enum.Parse(typeof(VertexElementUsage), usage), byte.Parse(channel.Name.Substring(usage.Length))));
-                    offset += (short)(4 * Floats(Activator.CreateInstance(channel.ElementType)).Length);
+                    offset += (short)Marshal.SizeOf(channel.ElementType);
                 }
 
                 parts.Add(new ModelMeshPartContent
@@ -71,7 +72,7 @@ namespace Microsoft.Xna.Framework.Content.Pipeline.Processors
                     PrimitiveCount = geometry.Indices.Count / 3,
                     VertexStride = offset,
                     VertexElements = elements.ToArray(),
-                    Material = this.Convert(geometry.Material ?? new BasicMaterialContent(), context)
+                    Material = convert(geometry.Material ?? new BasicMaterialContent())
                 });
                 for (int i = 0; i < geometry.Vertices.VertexCount; i++)
                 {
@@ -95,15 +96,6 @@ namespace Microsoft.Xna.Framework.Content.Pipeline.Processors
                 IndexBuffer = indices,
                 MeshParts = parts
             };
-        }
-
-        /// <summary>A material shared by several geometries is converted once.</summary>
-        private MaterialContent Convert(MaterialContent material, ContentProcessorContext context)
-        {
-            MaterialContent result;
-            if (!this.materials.TryGetValue(material, out result))
-                this.materials[material] = result = this.ConvertMaterial(material, context);
-            return result;
         }
 
         private static void WriteElement(BinaryWriter output, object value)

@@ -46,22 +46,12 @@ namespace Microsoft.Xna.Framework.Content.Pipeline.Processors
         public override EffectContent Process(EffectContent input, ContentProcessorContext context) => input;
     }
 
-    /// <summary>Measures the font's line spacing at 96 dots per inch; the runtime draws text with the named font.</summary>
+    /// <summary>The runtime draws text with the named font.</summary>
     public class FontDescriptionProcessor : ContentProcessor<FontDescription, SpriteFontContent>
     {
         public override SpriteFontContent Process(FontDescription input, ContentProcessorContext context)
         {
-            using (Font font = new Font(input.FontName, input.Size, input.Style, GraphicsUnit.Point))
-            {
-                return new SpriteFontContent
-                {
-                    FontName = input.FontName,
-                    Size = input.Size,
-                    Style = input.Style,
-                    Spacing = input.Spacing,
-                    LineSpacing = (int)System.Math.Ceiling(font.GetHeight(96f))
-                };
-            }
+            return new SpriteFontContent { FontName = input.FontName, Size = input.Size, Style = input.Style };
         }
     }
 
@@ -70,8 +60,6 @@ namespace Microsoft.Xna.Framework.Content.Pipeline.Processors
         internal string FontName;
         internal float Size;
         internal FontStyle Style;
-        internal float Spacing;
-        internal int LineSpacing;
 
         internal SpriteFontContent()
         {

@@ -73,7 +73,6 @@ namespace Microsoft.Xna.Framework.Content.Pipeline.Serialization.Compiler
             value.Textures.TryGetValue("Texture", out texture);
             output.WriteObject(texture?.Content);
             output.Write(value.DiffuseColor);
-            output.Write(value.Alpha);
         }
 
         /// <summary>The textures, then the opaque values of a kind an effect parameter takes, by name.</summary>
@@ -96,8 +95,6 @@ namespace Microsoft.Xna.Framework.Content.Pipeline.Serialization.Compiler
             output.Write(value.FontName);
             output.Write(value.Size);
             output.Write((int)value.Style);
-            output.Write(value.Spacing);
-            output.Write(value.LineSpacing);
         }
 
         private static void WriteModel(ContentWriter output, ModelContent value)
@@ -142,7 +139,6 @@ namespace Microsoft.Xna.Framework.Content.Pipeline.Serialization.Compiler
                 output.WriteObject(mesh.Tag);
             }
 
-            output.Write(0);
             output.WriteObject(value.Tag);
         }
     }

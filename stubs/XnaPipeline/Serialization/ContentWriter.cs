@@ -61,9 +61,10 @@ namespace Microsoft.Xna.Framework.Content.Pipeline.Serialization.Compiler
 
         public void Write(Matrix value)
         {
-            foreach (float f in new[] { value.M11, value.M12, value.M13, value.M14, value.M21, value.M22, value.M23, value.M24,
-                value.M31, value.M32, value.M33, value.M34, value.M41, value.M42, value.M43, value.M44 })
-                this.Write(f);
+            this.Write(new Vector4(value.M11, value.M12, value.M13, value.M14));
+            this.Write(new Vector4(value.M21, value.M22, value.M23, value.M24));
+            this.Write(new Vector4(value.M31, value.M32, value.M33, value.M34));
+            this.Write(new Vector4(value.M41, value.M42, value.M43, value.M44));
         }
 
         public void Write(Color value)
