@@ -21,6 +21,7 @@ namespace BelvoNex.Tests
     public class ContentPipelineTests
     {
         static readonly string BaseDirectory = AppDomain.CurrentDomain.BaseDirectory;
+        static readonly string PlaceholderModel = Path.Combine(BaseDirectory, "Content", "Models", "Placeholder.obj");
 
         /// <summary>
         /// The build host with the 003 plug-in, working in the test folder, where the csproj copies the placeholder
@@ -28,9 +29,16 @@ namespace BelvoNex.Tests
         /// </summary>
         static PipelineBuild Pipeline() => new PipelineBuild(BaseDirectory, new[] { typeof(BelvoNexModelProcessor).Assembly });
 
+        static void Write(object content, string asset) => Pipeline().Write(content, Path.Combine(BaseDirectory, "TestContent", asset + ".xnb"));
+
+        /// <summary>
+        /// Builds the placeholder model (a 50 x 1 x 50 slab about the origin) into TestContent/<paramref name="asset"/>.
+        /// </summary>
+        internal static void BuildBox(string asset, string processor) => Write(Pipeline().Build(PlaceholderModel, processor), asset);
+
         static T WriteAndLoad<T>(object content, string asset)
         {
-            Pipeline().Write(content, Path.Combine(BaseDirectory, "TestContent", asset + ".xnb"));
+            Write(content, asset);
             GameServiceContainer services = new GameServiceContainer();
             services.AddService(typeof(IGraphicsDeviceService), new DeviceService());
             return new ContentManager(services, "TestContent").Load<T>(asset);
@@ -39,11 +47,10 @@ namespace BelvoNex.Tests
         [Fact]
         public void ModelTagBoxEnclosesExactlyTheMeshPositions()
         {
-            string source = Path.Combine(BaseDirectory, "Content", "Models", "Placeholder.obj");
-            Vector3[] positions = File.ReadLines(source).Where(l => l.StartsWith("v ")).Select(l => l.Split(' '))
+            Vector3[] positions = File.ReadLines(PlaceholderModel).Where(l => l.StartsWith("v ")).Select(l => l.Split(' '))
                 .Select(f => new Vector3(Float(f[1]), Float(f[2]), Float(f[3]))).ToArray();
 
-            Model model = WriteAndLoad<Model>(Pipeline().Build(source, nameof(BelvoNexModelProcessor)), "Box");
+            Model model = WriteAndLoad<Model>(Pipeline().Build(PlaceholderModel, nameof(BelvoNexModelProcessor)), "Box");
 
             ModelTag tag = Assert.IsType<ModelTag>(model.Tag);
             Assert.Equal(new Vector3(positions.Min(p => p.X), positions.Min(p => p.Y), positions.Min(p => p.Z)), tag.Boundary.Min);

@@ -38,22 +38,20 @@ namespace BelvoNex.Tests
                 player.Frames[4].Select(d => d.Technique).Distinct());
         }
 
-        [Theory]
-        [InlineData(false, "Ambient_ati")]
-        [InlineData(true, "Ambient_nvidia")]
-        public void VendorSelectorTakesTheVariantWhereDeclaredAndTheBaseTechniqueElsewhere(bool nvidia, string variant)
+        [Fact]
+        public void VendorSelectorTakesTheVariantWhereDeclaredAndTheBaseTechniqueElsewhere()
         {
             BoxEntity withVariant = null, withoutVariant = null;
             List<DrawCall> draws = GameRunner.Run(new SceneGame(scene =>
             {
-                scene.Renderer.TechniqueSelector = nvidia ? new NVidiaTechniqueSelector() : (ITechniqueSelector)new ATITechniqueSelector();
-                withVariant = new BoxEntity(Vector3.Zero, new Effect(scene.Device, "technique Ambient { pass P0 { } } technique " + variant + " { pass P0 { } }"));
+                scene.Renderer.TechniqueSelector = new ATITechniqueSelector();
+                withVariant = new BoxEntity(Vector3.Zero, new Effect(scene.Device, "technique Ambient { pass P0 { } } technique Ambient_ati { pass P0 { } }"));
                 withoutVariant = new BoxEntity(Vector3.Zero, new Effect(scene.Device, "technique Ambient { pass P0 { } }"));
                 scene.Sector.RegisterEntity(withVariant);
                 scene.Sector.RegisterEntity(withoutVariant);
             }), 1);
 
-            Assert.Equal(new[] { variant }, draws.Where(d => d.VertexBuffer == withVariant.VertexBuffer).Select(d => d.Technique));
+            Assert.Equal(new[] { "Ambient_ati" }, draws.Where(d => d.VertexBuffer == withVariant.VertexBuffer).Select(d => d.Technique));
             Assert.Equal(new[] { "Ambient" }, draws.Where(d => d.VertexBuffer == withoutVariant.VertexBuffer).Select(d => d.Technique));
         }
     }

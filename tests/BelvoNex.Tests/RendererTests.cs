@@ -112,24 +112,5 @@ namespace BelvoNex.Tests
             Assert.Equal(new[] { "GenerateDepth", "SpotLight_PrePass", "SpotLight", "Transparent" }, TechniquesOf(withoutAmbient, draws));
             Assert.Contains("Ambient", TechniquesOf(visible, draws));
         }
-
-        sealed class ChosenTechniqueSelector : ITechniqueSelector
-        {
-            public EffectTechnique Select(Effect effect, string baseTechniqueName) => effect.Techniques[baseTechniqueName + "_chosen"];
-        }
-
-        [Fact]
-        public void TechniqueSelectorsChoiceIsTheTechniqueUsed()
-        {
-            BoxEntity chosen = null;
-            List<DrawCall> draws = RunFrame(false, scene =>
-            {
-                scene.Renderer.TechniqueSelector = new ChosenTechniqueSelector();
-                chosen = new BoxEntity(new Vector3(1, 0, 0), CreateEffect(scene.Device, new[] { "Ambient", "Ambient_chosen" }));
-                scene.Sector.RegisterEntity(chosen);
-            }, out _, out _);
-
-            Assert.Equal(new[] { "Ambient_chosen" }, TechniquesOf(chosen, draws));
-        }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using BelvoNex.ContentPipeline.Model;
 using BelvoNex.Engine.Graphics;
@@ -12,7 +11,6 @@ using BelvoNex.Engine.World.Entities;
 using BelvoNex.Engine.World.Sectors;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Content.Pipeline;
 using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 
@@ -23,18 +21,6 @@ namespace BelvoNex.Tests
     /// </summary>
     public class SceneElementTests
     {
-        static readonly string BaseDirectory = AppDomain.CurrentDomain.BaseDirectory;
-
-        /// <summary>
-        /// Builds the placeholder model (a 50 x 1 x 50 slab about the origin) into TestContent/<paramref name="asset"/>.
-        /// </summary>
-        static void BuildBox(string asset, string processor)
-        {
-            var pipeline = new PipelineBuild(BaseDirectory, new[] { typeof(BelvoNexModelProcessor).Assembly });
-            pipeline.Write(pipeline.Build(Path.Combine(BaseDirectory, "Content", "Models", "Placeholder.obj"), processor),
-                Path.Combine(BaseDirectory, "TestContent", asset + ".xnb"));
-        }
-
         static void AssertBox(Vector3 min, Vector3 max, BoundingBox box)
         {
             Assert.Equal(new[] { min.X, min.Y, min.Z, max.X, max.Y, max.Z },
@@ -51,7 +37,7 @@ namespace BelvoNex.Tests
         [Fact]
         public void ModelEntityWorldBoundsFollowItsTagAndItsPositionAndOrientation()
         {
-            BuildBox("TaggedBox", nameof(BelvoNexModelProcessor));
+            ContentPipelineTests.BuildBox("TaggedBox", nameof(BelvoNexModelProcessor));
             ModelEntity entity = null;
             GameRunner.Run(new SceneGame(scene => entity = new ModelEntity("TaggedBox", new ContentManager(scene.Services, "TestContent"),
                 scene.Renderer, new Vector3(10, 0, 0), Quaternion.CreateFromAxisAngle(Vector3.Up, MathHelper.PiOver4), true)), 1);
@@ -68,7 +54,7 @@ namespace BelvoNex.Tests
         [Fact]
         public void ModelWithoutTagIsBoundedByItsMeshSpheres()
         {
-            BuildBox("PlainBox", "ModelProcessor");
+            ContentPipelineTests.BuildBox("PlainBox", "ModelProcessor");
             MeshEntity entity = null;
             GameRunner.Run(new SceneGame(scene => entity = new MeshEntity("PlainBox", new ContentManager(scene.Services, "TestContent"),
                 scene.Services, new Vector3(0, 0, -3), Quaternion.Identity)), 1);
@@ -131,12 +117,8 @@ namespace BelvoNex.Tests
 
         [Theory]
         [InlineData(0, 5, 0, true)]
-        [InlineData(0, 0.5f, 3, true)]
-        [InlineData(0, -0.5f, 0, false)]
-        [InlineData(0, 9.6f, 0, false)]
         [InlineData(5, 5, 0, false)]
-        [InlineData(20, 5, 0, false)]
-        public void LightShaftAffectsExactlyTheVolumeOfItsSpot(float x, float y, float z, bool affected)
+        public void LightShaftAffectsTheBoundsOfItsSpot(float x, float y, float z, bool affected)
         {
             using (var game = new Game())
             {

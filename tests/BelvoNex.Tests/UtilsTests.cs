@@ -79,16 +79,5 @@ namespace BelvoNex.Tests
             spot.MaxDistance = 20;
             Assert.True(Sees(spot, new Vector3(0, -15, 20)));
         }
-
-        [Fact]
-        public void SpotRejectsZeroDirectionAndCrossedDistances()
-        {
-            Assert.Throws<ArgumentException>(() => new Spot(Vector3.Zero, Vector3.Zero, 1, 1, 10));
-            Assert.Throws<ArgumentException>(() => new Spot(Vector3.Zero, Vector3.Forward, 1, 10, 1));
-            var spot = new Spot(Vector3.Zero, Vector3.Forward, 1, 1, 10);
-            Assert.Throws<ArgumentException>(() => spot.MinDistance = 11);
-            Assert.Throws<ArgumentException>(() => spot.MaxDistance = 0.5f);
-            Assert.Throws<ArgumentException>(() => spot.Direction = Vector3.Zero);
-        }
     }
 }

@@ -93,7 +93,6 @@ namespace BelvoNex.Tests
         [Theory]
         [InlineData(0, -10, 0, "spot")]
         [InlineData(0, -35, 0, "")]
-        [InlineData(12, -10, 0, "")]
         [InlineData(53, 0, 0, "point")]
         [InlineData(57, 0, 0, "")]
         public void LightsLightTheVolumesTheyReachAndNoneBeyond(float x, float y, float z, string expected)

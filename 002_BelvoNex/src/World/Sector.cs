@@ -192,15 +192,14 @@ namespace BelvoNex.World
         public void Render(ViewRepresentation in_View, RenderTarget in_Target, CubeMapFace in_CubeMapFace)
         {
             GraphicsDevice Device = Engine.InternalCommunicator.GraphicsDevice;
-            Collection<Entity> aVisible = new Collection<Entity>();
-            GetEntitiesInVolume(in_View.Frustum, aVisible);
+            m_aVisible.Clear();
+            GetEntitiesInVolume(in_View.Frustum, m_aVisible);
 
             RendererHelper.SetRenderTarget(Device, 0, in_Target, in_CubeMapFace);
-            TechniqueDescription AmbientDesc = new TechniqueDescription("Ambient");
-            AmbientDesc.VectorParameters["vAmbientColor"] = m_Environment.Ambient.ToVector4();
-            foreach(Entity e in aVisible) {
+            m_AmbientDesc.VectorParameters["vAmbientColor"] = m_Environment.Ambient.ToVector4();
+            foreach(Entity e in m_aVisible) {
                 if(e is IRenderableEntity) {
-                    ((IRenderableEntity)e).Render(in_View, AmbientDesc);
+                    ((IRenderableEntity)e).Render(in_View, m_AmbientDesc);
                 }
             }
 
@@ -209,21 +208,26 @@ namespace BelvoNex.World
                     continue;
                 }
                 // Casters out of view can still throw shadows into it, so all entities are
-                // candidates.
-                List<IRenderableEntity> aCasters = new List<IRenderableEntity>();
+                // candidates; the lit set also picks the visible entities drawn below.
+                m_Lit.Clear();
+                m_aCasters.Clear();
                 foreach(Entity e in m_aEntities) {
                     IRenderableEntity RE = e as IRenderableEntity;
-                    if(RE != null && RE.CastsShadow && l.IsVolumeLighted(e.WorldBoundary)) {
-                        aCasters.Add(RE);
+                    if(RE != null && l.IsVolumeLighted(e.WorldBoundary)) {
+                        m_Lit.Add(RE);
+                        if(RE.CastsShadow) {
+                            m_aCasters.Add(RE);
+                        }
                     }
                 }
-                l.PrepareShadowingInfo(aCasters);
+                l.PrepareShadowingInfo(m_aCasters);
 
                 // The shadow pass leaves its own map as target 0.
                 RendererHelper.SetRenderTarget(Device, 0, in_Target, in_CubeMapFace);
-                foreach(Entity e in aVisible) {
-                    if(e is IRenderableEntity && l.IsVolumeLighted(e.WorldBoundary)) {
-                        l.RenderEntity(in_View, (IRenderableEntity)e);
+                foreach(Entity e in m_aVisible) {
+                    IRenderableEntity RE = e as IRenderableEntity;
+                    if(RE != null && m_Lit.Contains(RE)) {
+                        l.RenderEntity(in_View, RE);
                     }
                 }
             }
@@ -262,5 +266,10 @@ namespace BelvoNex.World
         private List<Entity> m_aEntities = new List<Entity>();
         private ReadOnlyCollection<Entity> m_aEntitiesView;
         private List<Light> m_aLights = new List<Light>();
+        // Reused by Render each frame.
+        private Collection<Entity> m_aVisible = new Collection<Entity>();
+        private TechniqueDescription m_AmbientDesc = new TechniqueDescription("Ambient");
+        private HashSet<IRenderableEntity> m_Lit = new HashSet<IRenderableEntity>();
+        private List<IRenderableEntity> m_aCasters = new List<IRenderableEntity>();
     }
 }

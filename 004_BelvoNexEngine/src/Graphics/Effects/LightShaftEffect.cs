@@ -59,6 +59,8 @@ namespace BelvoNex.Engine.Graphics.Effects {
     private SimpleViewer spotViewer = new SimpleViewer(Matrix.Identity, Matrix.Identity);
     private List<Entity> lightedEntities = new List<Entity>();
     private List<Entity> shadowCasters = new List<Entity>();
+    // Stays empty: no effect casts into the shaft's shadow map.
+    private List<VisualEffect> shadowCasterEffects = new List<VisualEffect>();
 
     #endregion
 
@@ -235,9 +237,6 @@ namespace BelvoNex.Engine.Graphics.Effects {
 
     protected override void PreRenderingSetup(RenderPassContext context) {
       Viewer viewer = context.Viewer;
-      if (viewer == null) {
-        throw new ArgumentNullException("viewer");
-      }
       // The gobo pattern is the one texture a shaft needs, so drawing without it is refused.
       if (goboTexture == null) {
         throw new InvalidOperationException(
@@ -309,7 +308,7 @@ namespace BelvoNex.Engine.Graphics.Effects {
       Renderer.PushRenderTarget(Renderer.CommonShadow2DRenderTarget.Holder);
       Renderer.ShadowSceneInfoPassProvider.Bias = shadowBias;
       Renderer.ShadowSceneInfoPassProvider.Perform(
-        new RenderPassContext(spotViewer, shadowCasters, new List<VisualEffect>(), affectedSector));
+        new RenderPassContext(spotViewer, shadowCasters, shadowCasterEffects, affectedSector));
       Renderer.PopRenderTarget();
     }
 

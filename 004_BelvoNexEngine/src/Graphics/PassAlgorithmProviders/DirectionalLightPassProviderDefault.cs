@@ -2,7 +2,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using BelvoNex.Engine.World.Lighting;
-using BelvoNex.Engine.Graphics.Viewers;
 using BelvoNex.Engine.Utils;
 
 namespace BelvoNex.Engine.Graphics.PassAlgorithmProviders {
@@ -34,8 +33,6 @@ namespace BelvoNex.Engine.Graphics.PassAlgorithmProviders {
     /// Directional light pass with a shadow map rendered along the light over the whole sector.
     /// </summary>
     public class DirectionalLightWithShadowsPassProviderDefault : DirectionalLightPassProviderDefault {
-        private readonly SimpleViewer lightViewer = new SimpleViewer(Matrix.Identity, Matrix.Identity);
-
         /// <summary>
         /// The light looks along its direction at the centre of the sector from outside the
         /// sector's bounding sphere; an orthographic box around that sphere sees every caster.
@@ -46,17 +43,15 @@ namespace BelvoNex.Engine.Graphics.PassAlgorithmProviders {
             Vector3 center = MathUtils.GetBoundingBoxCenter(bounds);
             float radius = (bounds.Max - bounds.Min).Length() * 0.5f;
 
-            lightViewer.Setup(
+            RenderShadowMap(context,
                 Matrix.CreateLookAt(center - dirLight.Direction * radius, center, MathUtils.GetUpVectorForDirection(dirLight.Direction)),
                 Matrix.CreateOrthographicOffCenter(-radius, radius, -radius, radius, 0, 2 * radius));
-            RenderShadowMap(context, lightViewer);
 
             base.PrepareAdditionalInformation(context);
         }
 
         public DirectionalLightWithShadowsPassProviderDefault(IRendererService renderer) : base(renderer, "_Shadows") {
-            TextureParameters.Add(new ParameterDescriptor<Texture>(StandartSemantics.ShadowTexture));
-            MatrixParameters.Add(new ParameterDescriptor<Matrix>(StandartSemantics.LightViewProjectionMatrix));
+            AddShadowParameters();
         }
     }
 }

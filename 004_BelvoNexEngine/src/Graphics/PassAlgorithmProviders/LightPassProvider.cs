@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using BelvoNex.Engine.Graphics.Viewers;
 using BelvoNex.Engine.World;
 using BelvoNex.Engine.World.Lighting;
 
@@ -37,6 +38,7 @@ namespace BelvoNex.Engine.Graphics.PassAlgorithmProviders
         private Light light;
         private readonly List<Entity> shadowCasters = new List<Entity>();
         private readonly List<VisualEffect> shadowCasterEffects = new List<VisualEffect>();
+        private readonly SimpleViewer lightViewer = new SimpleViewer(Matrix.Identity, Matrix.Identity);
 
         /// <summary>
         /// Gets or sets the light drawn. Setting it, even to the same light, passes the light's
@@ -105,24 +107,36 @@ namespace BelvoNex.Engine.Graphics.PassAlgorithmProviders
         }
 
         /// <summary>
-        /// Renders the shadow casters seen by <paramref name="lightViewer"/> into the common 2D
-        /// shadow target and passes it, with the light's view-projection, to the SHADOWTEXTURE and
-        /// LIGHTVIEWPROJECTIONMATRIX parameters, which the subclass registers.
+        /// Registers the SHADOWTEXTURE and LIGHTVIEWPROJECTIONMATRIX parameters that
+        /// <see cref="RenderShadowMap"/> sets; shadowed subclasses call it in their constructor.
+        /// </summary>
+        protected void AddShadowParameters()
+        {
+            this.TextureParameters.Add(new ParameterDescriptor<Texture>(StandartSemantics.ShadowTexture));
+            this.MatrixParameters.Add(new ParameterDescriptor<Matrix>(StandartSemantics.LightViewProjectionMatrix));
+        }
+
+        /// <summary>
+        /// Renders the shadow casters seen from the light into the common 2D shadow target and
+        /// passes it, with the light's view-projection, to the parameters of
+        /// <see cref="AddShadowParameters"/>.
         /// </summary>
         /// <param name="context">Context of the light pass.</param>
-        /// <param name="lightViewer">Viewer looking from the light.</param>
-        protected void RenderShadowMap(RenderPassContext context, Viewer lightViewer)
+        /// <param name="viewMatrix">View matrix of the light.</param>
+        /// <param name="projectionMatrix">Projection matrix of the light.</param>
+        protected void RenderShadowMap(RenderPassContext context, Matrix viewMatrix, Matrix projectionMatrix)
         {
-            context.ProcessedSector.GetShadowCastersInVolume(lightViewer.Frustum, this.shadowCasters);
-            context.ProcessedSector.GetVisualEffectsAffectingVolume(lightViewer.Frustum, this.shadowCasterEffects);
+            this.lightViewer.Setup(viewMatrix, projectionMatrix);
+            context.ProcessedSector.GetShadowCastersInVolume(this.lightViewer.Frustum, this.shadowCasters);
+            context.ProcessedSector.GetVisualEffectsAffectingVolume(this.lightViewer.Frustum, this.shadowCasterEffects);
 
             this.Renderer.PushRenderTarget(this.Renderer.CommonShadow2DRenderTarget.Holder);
             this.Renderer.ShadowSceneInfoPassProvider.Bias = this.light.ShadowBias;
-            this.Renderer.ShadowSceneInfoPassProvider.Perform(new RenderPassContext(lightViewer, this.shadowCasters, this.shadowCasterEffects, context.ProcessedSector));
+            this.Renderer.ShadowSceneInfoPassProvider.Perform(new RenderPassContext(this.lightViewer, this.shadowCasters, this.shadowCasterEffects, context.ProcessedSector));
             this.Renderer.PopRenderTarget();
 
             this.TextureParameters[StandartSemantics.ShadowTexture].Value = this.Renderer.CommonShadow2DRenderTarget.Holder.Contents;
-            this.MatrixParameters[StandartSemantics.LightViewProjectionMatrix].Value = lightViewer.ViewMatrix * lightViewer.ProjectionMatrix;
+            this.MatrixParameters[StandartSemantics.LightViewProjectionMatrix].Value = viewMatrix * projectionMatrix;
         }
     }
 }

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using BelvoNex.Engine.World.Lighting;
 using BelvoNex.Engine.World.Entities;
-using BelvoNex.Engine.Graphics.Viewers;
 
 namespace BelvoNex.Engine.Graphics.PassAlgorithmProviders
 {
@@ -115,8 +114,6 @@ namespace BelvoNex.Engine.Graphics.PassAlgorithmProviders
 	/// </summary>
 	public class SpotLightWithShadowsPassProviderDefault : SpotLightPassProviderDefault
 	{
-		private readonly SimpleViewer	lightViewer = new SimpleViewer(Matrix.Identity, Matrix.Identity);
-
 		/// <summary>
 		/// The shadow map is rendered before the pre-pass, so the stencil marks are made on the
 		/// target the light is drawn into.
@@ -125,16 +122,13 @@ namespace BelvoNex.Engine.Graphics.PassAlgorithmProviders
 		{
 			SpotLight	light = (SpotLight)Light;
 
-			lightViewer.Setup(light.Spot.ViewMatrix, light.Spot.ProjectionMatrix);
-			RenderShadowMap(context, lightViewer);
-
+			RenderShadowMap(context, light.Spot.ViewMatrix, light.Spot.ProjectionMatrix);
 			base.PrepareAdditionalInformation(context);
 		}
 
 		public SpotLightWithShadowsPassProviderDefault(IRendererService renderer) : base(renderer, "_Shadows")
 		{
-			TextureParameters.Add(new ParameterDescriptor<Texture>(StandartSemantics.ShadowTexture));
-			MatrixParameters.Add(new ParameterDescriptor<Matrix>(StandartSemantics.LightViewProjectionMatrix));
+			AddShadowParameters();
 		}
 	}
 }

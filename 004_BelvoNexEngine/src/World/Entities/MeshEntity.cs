@@ -133,10 +133,11 @@ namespace BelvoNex.Engine.World.Entities
                 // The bone transform comes first, putting the mesh in model space before the
                 // entity's world matrix is applied.
                 Matrix meshTransform = GetMeshLocalTransformation(modelMesh) * WorldMatrix;
+                Vector3 sortOrigin = Vector3.Transform(modelMesh.BoundingSphere.Center, meshTransform);
 
                 for (int meshPartId = 0; meshPartId < modelMesh.MeshParts.Count; meshPartId++)
                 {
-                    batches[batchId].SortOrigin = Vector3.Transform(modelMesh.BoundingSphere.Center, meshTransform);
+                    batches[batchId].SortOrigin = sortOrigin;
                     batches[batchId++].Geometry.Transformation = meshTransform;
                 }
             }
@@ -147,7 +148,7 @@ namespace BelvoNex.Engine.World.Entities
             return absoluteBoneTransforms[mesh.ParentBone.Index];            
         }
 
-        private void ReloadModel()
+        public void ReloadModel()
         {
             OnModelLoaded(contentManager.Load<Model>(resourceName));
         }

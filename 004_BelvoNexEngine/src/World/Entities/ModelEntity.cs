@@ -11,8 +11,6 @@ namespace BelvoNex.Engine.World.Entities
     /// </summary>
     public class ModelEntity : MeshEntity
     {
-        private ModelEntityContentHolder contentHolder;
-
         /// <summary>
         /// Initializes a new instance of ModelEntity class and loads its model.
         /// </summary>
@@ -26,9 +24,9 @@ namespace BelvoNex.Engine.World.Entities
             Vector3 position, Quaternion orientation, bool castsShadows)
             : base(position, orientation, Vector3.One, castsShadows)
         {
-            this.contentHolder = new ModelEntityContentHolder(renderer, contentManager, assetName);
-            this.contentHolder.ModelReloaded += delegate { this.OnModelLoaded(this.contentHolder.Model); };
-            this.contentHolder.Initialize();
+            ModelEntityContentHolder contentHolder = new ModelEntityContentHolder(renderer, contentManager, assetName);
+            contentHolder.ModelReloaded += delegate { this.OnModelLoaded(contentHolder.Model); };
+            contentHolder.Initialize();
         }
     }
 }
