@@ -25,7 +25,7 @@ namespace Microsoft.Xna.Framework.Content.Pipeline
 
     /// <summary>
     /// A file that the build turns into content of type T. A relative name resolves against the build's
-    /// working directory; once built, Content holds the result.
+    /// working directory, and '\' separates folders as on the host; once built, Content holds the result.
     /// </summary>
     public sealed class ExternalReference<T> : ContentItem
     {

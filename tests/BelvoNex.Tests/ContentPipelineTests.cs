@@ -25,7 +25,8 @@ namespace BelvoNex.Tests
 
         /// <summary>
         /// The build host with the 003 plug-in, working in the test folder, where the csproj copies the placeholder
-        /// model and the material effect it names (./Content/Shaders/Default.fx).
+        /// model and the material effects that the two model processors name (Default.fx, PlaceholderPlaceholder.fx
+        /// in ./Content/Shaders).
         /// </summary>
         static PipelineBuild Pipeline() => new PipelineBuild(BaseDirectory, new[] { typeof(BelvoNexModelProcessor).Assembly });
 
@@ -44,13 +45,15 @@ namespace BelvoNex.Tests
             return new ContentManager(services, "TestContent").Load<T>(asset);
         }
 
-        [Fact]
-        public void ModelTagBoxEnclosesExactlyTheMeshPositions()
+        [Theory]
+        [InlineData(nameof(BelvoNexModelProcessor))]
+        [InlineData(nameof(BelvoNex.Engine.ContentPipeline.Models.XnaModelProcessor))]
+        public void ModelTagBoxEnclosesExactlyTheMeshPositions(string processor)
         {
             Vector3[] positions = File.ReadLines(PlaceholderModel).Where(l => l.StartsWith("v ")).Select(l => l.Split(' '))
                 .Select(f => new Vector3(Float(f[1]), Float(f[2]), Float(f[3]))).ToArray();
 
-            Model model = WriteAndLoad<Model>(Pipeline().Build(PlaceholderModel, nameof(BelvoNexModelProcessor)), "Box");
+            Model model = WriteAndLoad<Model>(Pipeline().Build(PlaceholderModel, processor), processor);
 
             ModelTag tag = Assert.IsType<ModelTag>(model.Tag);
             Assert.Equal(new Vector3(positions.Min(p => p.X), positions.Min(p => p.Y), positions.Min(p => p.Z)), tag.Boundary.Min);

@@ -42,7 +42,7 @@ namespace Microsoft.Xna.Framework.Content.Pipeline
 
         public override ExternalReference<TOutput> BuildAsset<TInput, TOutput>(ExternalReference<TInput> sourceAsset, string processorName)
         {
-            string source = Path.Combine(this.workingDirectory, sourceAsset.Filename);
+            string source = Path.Combine(this.workingDirectory, sourceAsset.Filename.Replace('\\', Path.DirectorySeparatorChar));
             return new ExternalReference<TOutput>(source) { Content = (TOutput)this.Build(source, processorName) };
         }
 
