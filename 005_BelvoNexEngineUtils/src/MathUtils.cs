@@ -112,13 +112,15 @@ namespace BelvoNex.Engine.Utils {
                 (int) ((screenSpaceBox.Max.Y - screenSpaceBox.Min.Y)
                         * viewport.Height));
 
-            // Clamps the origin to the viewport; width and height are capped at the viewport size
-            // but are not reduced by the shift.
+            // Clips the rectangle to the viewport: both edges are clamped, so the size shrinks by
+            // what lies outside on either side (to nothing when all of it does).
+            int right = Math.Min(result.Right, viewport.X + viewport.Width);
+            int bottom = Math.Min(result.Bottom, viewport.Y + viewport.Height);
             result.X = Math.Max(result.X, viewport.X);
             result.Y = Math.Max(result.Y, viewport.Y);
 
-            result.Width = Math.Min(result.Width, viewport.Width);
-            result.Height = Math.Min(result.Height, viewport.Height);
+            result.Width = Math.Max(right - result.X, 0);
+            result.Height = Math.Max(bottom - result.Y, 0);
 
             return result;
         }

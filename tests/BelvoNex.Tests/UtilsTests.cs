@@ -51,9 +51,12 @@ namespace BelvoNex.Tests
                 new[] { new Vector3(-5, -5, 0), new Vector3(5, 5, 0) }, viewProjection, viewport);
             Rectangle beyond = MathUtils.CalculateScissorRectangle(
                 new[] { new Vector3(-50, -50, 0), new Vector3(50, 50, 0) }, viewProjection, viewport);
+            Rectangle leftOff = MathUtils.CalculateScissorRectangle(
+                new[] { new Vector3(-50, -5, 0), new Vector3(5, 5, 0) }, viewProjection, viewport);
 
             Assert.Equal(new Rectangle(50, 25, 100, 50), inside);
             Assert.Equal(new Rectangle(0, 0, 200, 100), beyond);
+            Assert.Equal(new Rectangle(0, 25, 150, 50), leftOff);
         }
 
         [Fact]
