@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using BelvoNex.ContentPipeline.Model;
 using BelvoNex.ContentPipeline.ParticleSystem;
 using BelvoNex.Engine.Graphics.Effects;
@@ -12,6 +13,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Content.Pipeline;
 using Microsoft.Xna.Framework.Content.Pipeline.Graphics;
+using Microsoft.Xna.Framework.Content.Pipeline.Processors;
 using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 using XnaColor = Microsoft.Xna.Framework.Graphics.Color;
@@ -58,6 +60,13 @@ namespace BelvoNex.Tests
             ModelTag tag = Assert.IsType<ModelTag>(model.Tag);
             Assert.Equal(new Vector3(positions.Min(p => p.X), positions.Min(p => p.Y), positions.Min(p => p.Z)), tag.Boundary.Min);
             Assert.Equal(new Vector3(positions.Max(p => p.X), positions.Max(p => p.Y), positions.Max(p => p.Z)), tag.Boundary.Max);
+
+            // Without texture coordinates the model builds too, only without tangent frames.
+            string untextured = Path.Combine(BaseDirectory, "Content", "Untextured", "Placeholder.obj");
+            Directory.CreateDirectory(Path.GetDirectoryName(untextured));
+            File.WriteAllLines(untextured, File.ReadLines(PlaceholderModel).Where(l => !l.StartsWith("vt "))
+                .Select(l => Regex.Replace(l.Replace("mtllib ", "mtllib ../Models/"), @"/\d+/", "//")));
+            Assert.Equal(model.Meshes.Count, ((ModelContent)Pipeline().Build(untextured, processor)).Meshes.Count);
         }
 
         [Fact]

@@ -44,11 +44,21 @@ namespace BelvoNex.Engine.ContentPipeline.Models
             {
                 // False keeps existing normals and only fills in missing ones.
                 MeshHelper.CalculateNormals(mesh, false);
-                MeshHelper.CalculateTangentFrames(mesh,
-                    VertexChannelNames.TextureCoordinate(0),
-                    VertexChannelNames.Tangent(0),
-                    VertexChannelNames.Binormal(0)
-                );
+                // Tangent frames are built from texture coordinate 0, so a mesh with a geometry
+                // that lacks it gets none.
+                bool hasTextureCoordinates = true;
+                foreach (GeometryContent geometry in mesh.Geometry)
+                {
+                    hasTextureCoordinates = hasTextureCoordinates && geometry.Vertices.Channels.Contains(VertexChannelNames.TextureCoordinate(0));
+                }
+                if (hasTextureCoordinates)
+                {
+                    MeshHelper.CalculateTangentFrames(mesh,
+                        VertexChannelNames.TextureCoordinate(0),
+                        VertexChannelNames.Tangent(0),
+                        VertexChannelNames.Binormal(0)
+                    );
+                }
 
                 // Bounds are taken in mesh space and moved by the absolute transform, so every box
                 // is in model space before merging.
