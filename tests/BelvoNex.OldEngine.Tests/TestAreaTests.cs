@@ -1,8 +1,14 @@
+extern alias OldPipeline;
+
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Content.Pipeline;
+using Microsoft.Xna.Framework.Content.Pipeline.Graphics;
+using Microsoft.Xna.Framework.Content.Pipeline.Processors;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -56,6 +62,19 @@ namespace BelvoNex.OldEngine.Tests
                     Assert.Equal(BoundingBox.CreateFromPoints(positions), Assert.IsType<ModelMeshTag>(mesh.Tag).Boundary);
                 }
             }
+
+            // A mesh at the root with a mesh under it, neither with texture coordinates: each gets its own box.
+            PipelineBuild build = new PipelineBuild(AppDomain.CurrentDomain.BaseDirectory, new[] { typeof(OldPipeline::ModelMeshTag).Assembly });
+            string triangle = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Triangle.obj");
+            File.WriteAllLines(triangle, new[] { "v 0 0 0", "v 1 0 0", "v 0 1 0", "f 1 2 3" });
+            MeshContent outer = (MeshContent)((NodeContent)Importers.Import(triangle, build)).Children[0];
+            MeshContent inner = (MeshContent)((NodeContent)Importers.Import(triangle, build)).Children[0];
+            inner.Positions[1] = new Vector3(2, 0, 0);
+            outer.Children.Add(inner);
+
+            ModelContent built = build.Convert<NodeContent, ModelContent>(outer, "XNAModelProcessor");
+            Assert.Equal(new[] { new BoundingBox(Vector3.Zero, new Vector3(1, 1, 0)), new BoundingBox(Vector3.Zero, new Vector3(2, 1, 0)) },
+                built.Meshes.Select(m => Assert.IsType<OldPipeline::ModelMeshTag>(m.Tag).Boundary));
         }
 
         [Fact]

@@ -36,21 +36,18 @@ namespace BelvoNex.ContentPipeline
             return model;
         }
         /// <summary>
-        /// This walks depth-first, adding one box per mesh from its untransformed positions. A
-        /// mesh's own children are not visited.
+        /// This walks depth-first, the node before its children as the model's meshes are built,
+        /// adding one box per mesh from its untransformed positions.
         /// </summary>
         void CalculateBoundary(NodeContent in_Content)
         {
+            if (in_Content is MeshContent)
+            {
+                m_Boundaries.Add(BoundingBox.CreateFromPoints((in_Content as MeshContent).Positions));
+            }
             foreach (NodeContent child in in_Content.Children)
             {
-                if (child is MeshContent)
-                {
-                    m_Boundaries.Add(BoundingBox.CreateFromPoints((child as MeshContent).Positions));
-                }
-                else
-                {
-                    CalculateBoundary(child);
-                }
+                CalculateBoundary(child);
             }
         }
         void CalculateNormalsAndTangents(NodeContent in_Node)
@@ -61,17 +58,19 @@ namespace BelvoNex.ContentPipeline
                 // The true argument overwrites any normals the mesh already has.
                 MeshHelper.CalculateNormals(mesh, true);
                 bool flag = false;
+                bool hasTextureCoordinates = true;
                 foreach (GeometryContent geometry in mesh.Geometry)
                 {
+                    hasTextureCoordinates = hasTextureCoordinates && geometry.Vertices.Channels.Contains(VertexChannelNames.TextureCoordinate(0));
                     if (geometry.Vertices.Channels.Contains(VertexChannelNames.Tangent(0)))
                     {
                         flag = true;
                         break;
                     }
                 }
-                // Tangents and binormals come from texture channel 0, and only when no geometry in
-                // the mesh already has a tangent channel.
-                if (!flag)
+                // Tangents and binormals come from texture channel 0, and only when every geometry
+                // in the mesh has it and none already has a tangent channel.
+                if (!flag && hasTextureCoordinates)
                 {
                     MeshHelper.CalculateTangentFrames(mesh, VertexChannelNames.TextureCoordinate(0), 
                         VertexChannelNames.Tangent(0), VertexChannelNames.Binormal(0));
