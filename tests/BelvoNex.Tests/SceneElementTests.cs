@@ -69,6 +69,7 @@ namespace BelvoNex.Tests
         public void ParticleSystemEmitsAtItsRateFollowsItsPositionAndRetiresParticlesAfterTheirLifetime()
         {
             var drawn = new List<(int Count, ParticleVertex[] Live, float Now)>();
+            bool originLeftBehind = true;
             GameRunner.Run(new SceneGame(scene =>
             {
                 var settings = new ParticleSystemSettings { MaxParticles = 100, LifeTime = 1, ParticlesPerSecond = 20, MinStartVelocity = Vector3.Up, MaxStartVelocity = Vector3.Up };
@@ -103,6 +104,18 @@ namespace BelvoNex.Tests
 
                     scene.Renderer.TransparentPassProvider.Perform(context);
                 }
+
+                // One particle each 2.5 s, living 1 s: with none left (at 3.5 s) the clock restarts, and the
+                // origin, left at 4 s, is out of the system's bounds once the last particle from it has died.
+                var sparse = new ParticleSystem(Vector3.Zero, new ParticleSystemSettings { MaxParticles = 10, LifeTime = 1, ParticlesPerSecond = 0.4f },
+                    new SinglePointEmitter(), scene.Renderer);
+                step = TimeSpan.FromSeconds(0.1);
+                for (total = step; total.TotalSeconds < 5.55; total += step)
+                {
+                    sparse.Position = total.TotalSeconds < 4 ? Vector3.Zero : new Vector3(50, 0, 0);
+                    sparse.Update(new GameTime(total, step, total, step));
+                }
+                originLeftBehind = sparse.AffectsVolume(new BoundingSphere(Vector3.Zero, 1));
             }), 1);
 
             // 20 a second: 10 after half a second, then the 20 of the last second, older ones retired.
@@ -113,6 +126,7 @@ namespace BelvoNex.Tests
             Assert.All(drawn[0].Live.Concat(drawn[1].Live), p => Assert.Equal(Vector3.Zero, p.Position));
             Assert.All(drawn[2].Live, p => Assert.Equal(new Vector3(5, 0, 0), p.Position));
             Assert.All(drawn, d => Assert.All(d.Live, p => Assert.InRange(d.Now - p.CreationTime, 0, 1)));
+            Assert.False(originLeftBehind);
         }
 
         [Theory]
@@ -147,10 +161,11 @@ namespace BelvoNex.Tests
         public void FilterChainRunsOnlyTheEnabledFiltersInOrder()
         {
             var applied = new List<string>();
+            float[] blurWeights = null;
             GameRunner.Run(new SceneGame(scene =>
             {
                 var filters = new PostprocessFilter[] { new BloomFilter(scene.Renderer), new ColorToGrayScaleFilter(scene.Renderer), new RadialBlurFilter(scene.Renderer),
-                    new HorizontalGaussianBlurFilter(scene.Renderer), new VerticalGaussianBlurFilter(scene.Renderer) };
+                    new HorizontalGaussianBlurFilter(scene.Renderer), new VerticalGaussianBlurFilter(scene.Renderer) { BlurAmount = 0 } };
                 filters[1].Enabled = filters[3].Enabled = false;
                 foreach (PostprocessFilter filter in filters)
                 {
@@ -166,11 +181,14 @@ namespace BelvoNex.Tests
                         EffectParameterCollection parameters = call.Effect.Parameters;
                         applied.Add(parameters["BrightPassResult"] != null ? "bloom" : parameters["BlurStep"] != null ? "radial"
                             : parameters["Offsets"] == null ? "grayscale" : ((Vector2[])parameters["Offsets"].Value)[1].X == 0 ? "vertical" : "horizontal");
+                        blurWeights = (float[])parameters["Weights"]?.Value ?? blurWeights;
                     }
                 };
             }), 1);
 
             Assert.Equal(new[] { "bloom", "radial", "vertical" }, applied);
+            // A blur amount of 0 leaves the image as it is: all the weight on the centre sample.
+            Assert.Equal(new float[] { 1 }.Concat(new float[14]), blurWeights);
         }
     }
 }

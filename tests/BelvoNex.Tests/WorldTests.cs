@@ -73,6 +73,11 @@ namespace BelvoNex.Tests
             near.Position = new Vector3(0, 0, 30);
             sector.GetEntitiesInVolume(viewer.Frustum, visible);
             Assert.Equal(new Entity[] { far }, visible);
+
+            // Moved out of the sector's box, it is still found where it went.
+            near.Position = new Vector3(0, 0, 150);
+            sector.GetEntitiesInVolume(UnitVolumeAt(near.Position), visible);
+            Assert.Equal(new Entity[] { near }, visible);
         }
 
         [Fact]

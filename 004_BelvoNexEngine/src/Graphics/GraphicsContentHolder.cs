@@ -60,23 +60,27 @@ namespace BelvoNex.Engine.Graphics
 
             // On DeviceCreated everything is unloaded and reloaded with true.
             this.renderer.GetService<Microsoft.Xna.Framework.Graphics.IGraphicsDeviceService>().
-                DeviceCreated += (sender, e) =>
-                {
-                    this.UnloadGraphicsContent(true);
-                    this.LoadGraphicsContent(true);
-                };
+                DeviceCreated += this.DeviceCreatedHandler;
 
             // On DeviceReset only with false, which derived classes read as resettable content
             // only.
             this.renderer.GetService<Microsoft.Xna.Framework.Graphics.IGraphicsDeviceService>().
-                DeviceReset += (sender, e) =>
-                {
-                    this.UnloadGraphicsContent(false);
-                    this.LoadGraphicsContent(false);
-                };
+                DeviceReset += this.DeviceResetHandler;
 
             // If LoadGraphicsContent throws, the flag stays false and no handlers are attached.
             this.initialized = true;
+        }
+
+        private void DeviceCreatedHandler(object sender, EventArgs e)
+        {
+            this.UnloadGraphicsContent(true);
+            this.LoadGraphicsContent(true);
+        }
+
+        private void DeviceResetHandler(object sender, EventArgs e)
+        {
+            this.UnloadGraphicsContent(false);
+            this.LoadGraphicsContent(false);
         }
 
         /// <summary>
@@ -105,12 +109,18 @@ namespace BelvoNex.Engine.Graphics
         }
 
         /// <summary>
-        /// Unloads all graphics content contained.
+        /// Unloads all graphics content contained and stops reloading it on device events.
         /// </summary>
         public void Dispose()
         {
-            // Unloads with true; the initialized flag is not checked, so it runs on a
-            // never-initialized holder too.
+            // Unloads with true; the initialized flag only guards the handlers, so the unload runs
+            // on a never-initialized holder too.
+            if (this.initialized)
+            {
+                this.renderer.GetService<Microsoft.Xna.Framework.Graphics.IGraphicsDeviceService>().DeviceCreated -= this.DeviceCreatedHandler;
+                this.renderer.GetService<Microsoft.Xna.Framework.Graphics.IGraphicsDeviceService>().DeviceReset -= this.DeviceResetHandler;
+            }
+
             this.UnloadGraphicsContent(true);
         }
     }

@@ -172,7 +172,7 @@ namespace BelvoNex.Engine.Graphics
             }
             for (int i = 0; i < floatParameters.Count; i++)
             {
-                EffectParameterUtils.SetEffectParameter(effect, floatParameters[i].Name, floatParameters[i].Value);
+                EffectParameterUtils.SetEffectParameter(effect, floatParameters[i].Semantic, floatParameters[i].Value);
             }
 
             ParameterDescriptorCollection<Vector2> vector2Parameters = GetVector2Parameters();
@@ -184,7 +184,7 @@ namespace BelvoNex.Engine.Graphics
             {
                 EffectParameterUtils.SetEffectParameter(
                     effect, 
-                    vector2Parameters[i].Name, 
+                    vector2Parameters[i].Semantic, 
                     vector2Parameters[i].Value);
             }
 
@@ -197,7 +197,7 @@ namespace BelvoNex.Engine.Graphics
             {
                 EffectParameterUtils.SetEffectParameter(
                     effect,
-                    vector3Parameters[i].Name,
+                    vector3Parameters[i].Semantic,
                     vector3Parameters[i].Value);
             }
 
@@ -208,7 +208,7 @@ namespace BelvoNex.Engine.Graphics
             }
             for (int i = 0; i < vector4Parameters.Count; i++)
             {
-                EffectParameterUtils.SetEffectParameter(effect, vector4Parameters[i].Name, vector4Parameters[i].Value);
+                EffectParameterUtils.SetEffectParameter(effect, vector4Parameters[i].Semantic, vector4Parameters[i].Value);
             }
 
             ParameterDescriptorCollection<Texture2D> texture2DParameters = GetTexture2DParameters();
@@ -220,7 +220,7 @@ namespace BelvoNex.Engine.Graphics
             {
                 EffectParameterUtils.SetEffectParameter(
                     effect,
-                    texture2DParameters[i].Name,
+                    texture2DParameters[i].Semantic,
                     texture2DParameters[i].Value);
             }
 
@@ -233,7 +233,7 @@ namespace BelvoNex.Engine.Graphics
             {
                 EffectParameterUtils.SetEffectParameter(
                     effect,
-                    matrixParameters[i].Name,
+                    matrixParameters[i].Semantic,
                     matrixParameters[i].Value);
             }
         }

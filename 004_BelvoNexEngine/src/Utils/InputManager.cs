@@ -72,9 +72,9 @@ namespace BelvoNex.Engine.Utils
 
         public override void Initialize()
         {
-            // Seeds the snapshot so keys held at startup do not raise KeyDown on the first Update,
-            // as long as Update copies it into lastPressedKeys.
+            // Seeds the baseline so keys held at startup do not raise KeyDown on the first Update.
             LoadPressedKeys();
+            lastPressedKeys.AddRange(pressedKeys);
         }
 
         public override void Update(GameTime gameTime)

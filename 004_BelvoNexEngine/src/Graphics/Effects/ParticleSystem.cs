@@ -411,9 +411,10 @@ namespace BelvoNex.Engine.Graphics.Effects
             if (boundaryBlockList.Count > 0 && boundaryBlockList.First.Value.Entries.Count > 0)
             {
                 // Position setter and Update can both run in one frame; the same position at the
-                // same time adds no duplicate entry.
+                // same time adds no duplicate entry, unless the blocks were rebuilt and the total
+                // boundary has to follow them.
                 BoundaryEntry firstEntry = boundaryBlockList.First.Value.Entries.First.Value;
-                if (firstEntry.Position == position && firstEntry.Time == currentTime)
+                if (firstEntry.Position == position && firstEntry.Time == currentTime && !originBoundaryChanges)
                     return;
             }
 
@@ -598,7 +599,10 @@ namespace BelvoNex.Engine.Graphics.Effects
         protected override void UnloadGraphicsContent(bool unloadAllContent)
         {
             if (unloadAllContent)
+            {
                 vertexDeclaration.Dispose();
+                effect.Dispose();
+            }
             vertexBuffer.Dispose();
             savedState.Dispose();
         }
@@ -889,9 +893,13 @@ namespace BelvoNex.Engine.Graphics.Effects
             FreeRetiredParticles();
             AddNewParticles(elapsedTime);
             // With no live particle the clock restarts at zero, and later creation times count
-            // from there.
+            // from there. The trail, timed by the old clock, goes with it: no particle is left
+            // from its positions.
             if (firstActiveParticle == firstFreeParticle)
+            {
                 currentTime = 0.0f;
+                boundaryBlockList.Clear();
+            }
         }
         #region Rendering Part
         /// <summary>

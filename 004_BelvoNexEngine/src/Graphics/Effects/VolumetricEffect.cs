@@ -207,7 +207,13 @@ namespace BelvoNex.Engine.Graphics.Effects
         /// </summary>
         private void FillBuffers()
         {
-            // Four corners and six indices (two triangles) per sample plane.
+            // Four corners and six indices (two triangles) per sample plane. Buffers made for an
+            // earlier count are released first.
+            if (vertexBuffer != null)
+            {
+                vertexBuffer.Dispose();
+                indexBuffer.Dispose();
+            }
             vertexBuffer = new VertexBuffer(Renderer.Device, typeof(VertexPosition), (int)samplesCount * 4, ResourceUsage.None);
             indexBuffer = new IndexBuffer(Renderer.Device, typeof(short), (int)samplesCount * 6, ResourceUsage.None);
 
@@ -281,10 +287,11 @@ namespace BelvoNex.Engine.Graphics.Effects
         {
             if (unloadAllContent)
             {
-                // Buffers are released only on a full unload, mirroring their creation in
-                // LoadGraphicsContent.
+                // Buffers and the effect clone are released only on a full unload, mirroring
+                // their creation in LoadGraphicsContent.
                 vertexBuffer.Dispose();
                 indexBuffer.Dispose();
+                effect.Dispose();
             }
 
             savedState.Dispose();

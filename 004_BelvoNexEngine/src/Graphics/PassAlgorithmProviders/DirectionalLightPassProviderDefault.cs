@@ -14,6 +14,7 @@ namespace BelvoNex.Engine.Graphics.PassAlgorithmProviders {
         }
 
         protected override void OnLightReset() {
+            base.OnLightReset();
             DirectionalLight dirLight = (DirectionalLight) Light;
             Vector3Parameters["LIGHTDIRECTION"].Value = dirLight.Direction;
         }

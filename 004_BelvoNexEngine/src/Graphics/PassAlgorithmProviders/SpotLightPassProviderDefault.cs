@@ -20,6 +20,8 @@ namespace BelvoNex.Engine.Graphics.PassAlgorithmProviders
 
 		protected override void OnLightReset()
 		{
+			base.OnLightReset();
+
 			SpotLight light = (SpotLight)Light;
 
 			// Called when Light changes, so every shader parameter here must be recomputed for the

@@ -92,8 +92,8 @@ namespace BelvoNex.Engine.Graphics.Postprocessing
             get { return blurAmount; }
             set
             {
-                // Zero is accepted although ComputeGaussian divides by the amount; the lower check
-                // uses 0 directly rather than MinBlurAmount.
+                // Zero is accepted and means no blur (see ComputeGaussian); the lower check uses 0
+                // directly rather than MinBlurAmount.
                 if (value < 0 || value > MaxBlurAmount)
                     throw new ArgumentOutOfRangeException("value", "value should lie between " + MinBlurAmount + " and " + MaxBlurAmount);
                 blurAmount = value;
@@ -204,8 +204,11 @@ namespace BelvoNex.Engine.Graphics.Postprocessing
         private float ComputeGaussian(float n)
         {
             // blurAmount is used both as variance under the square root and squared in the
-            // exponent, so the curve widens as it grows.
+            // exponent, so the curve widens as it grows. At zero the curve narrows to the centre
+            // sample alone, which the formula would divide by zero to reach.
             float variance = blurAmount;
+            if (variance == 0)
+                return n == 0 ? 1 : 0;
 
             return (float)(1.0 / Math.Sqrt(2.0 * Math.PI * variance) * Math.Exp(-(n * n) / (2f * variance * variance)));
         }

@@ -111,12 +111,12 @@ namespace BelvoNex.Engine.World.Lighting
 			// The outer box encloses the sphere, with half size equal to max distance.
 			BoundingBox outerBox = BoundingBox.CreateFromSphere(boundary);
 
-			// The inner box gets total size minDistance, so it is half the inner radius on each
-			// side. With min 4 it spans 2 units each way from the light.
+			// The inner box likewise has half size equal to min distance. With min 4 it spans 4
+			// units each way from the light.
 			Vector3 innerBoxHalfSize = new Vector3(minDistance);
 			BoundingBox innerBox = MathUtils.CreateBoundingBox(
-				MathUtils.GetBoundingBoxCenter(outerBox) - innerBoxHalfSize * 0.5f,
-				innerBoxHalfSize
+				MathUtils.GetBoundingBoxCenter(outerBox) - innerBoxHalfSize,
+				innerBoxHalfSize * 2.0f
 			);
 
 			renderer.RenderBoundingBoxWireframe(outerBox, Matrix.Identity, Color, viewer);

@@ -106,8 +106,9 @@ namespace BelvoNex.Engine.World.SpatialManagers {
 
         public void GetEntitiesInVolume(ref BoundingFrustum volume, ICollection<Entity> outputEntities) {
             // A node outside the volume prunes its whole subtree, since every child box lies
-            // inside the parent box.
-            if (!volume.Intersects(Boundary))
+            // inside the parent box. The root is always searched, since it also holds the entities
+            // that lie outside its box.
+            if (parent != null && !volume.Intersects(Boundary))
                 return;
 
             foreach (Entity entity in entities)
@@ -120,7 +121,7 @@ namespace BelvoNex.Engine.World.SpatialManagers {
         }
 
         public void GetEntitiesInVolume(ref BoundingBox volume, ICollection<Entity> outputEntities) {
-            if (!volume.Intersects(Boundary))
+            if (parent != null && !volume.Intersects(Boundary))
                 return;
 
             foreach (Entity entity in entities)
@@ -133,7 +134,7 @@ namespace BelvoNex.Engine.World.SpatialManagers {
         }
 
         public void GetEntitiesInVolume(ref BoundingSphere volume, ICollection<Entity> outputEntities) {
-            if (!volume.Intersects(Boundary))
+            if (parent != null && !volume.Intersects(Boundary))
                 return;
 
             foreach (Entity entity in entities)
@@ -192,9 +193,9 @@ namespace BelvoNex.Engine.World.SpatialManagers {
             OctreeNode node = treeRoot.FindEntityNode(entity);
             node.Unregister(entity);
             // Climbs toward the root until a box contains the moved entity, then registers it down
-            // from there, which can place it deeper again. The root has no parent, so an entity
-            // that leaves the root box makes this walk reach null.
-            while (node.Boundary.Contains(entity.WorldBoundary) != ContainmentType.Contains)
+            // from there, which can place it deeper again. The walk stops at the root, which keeps
+            // an entity that has left its box.
+            while (node.Parent != null && node.Boundary.Contains(entity.WorldBoundary) != ContainmentType.Contains)
                 node = node.Parent;
             node.Register(entity);
         }
