@@ -193,6 +193,7 @@ namespace BelvoNex
 
         public void Dispose()
         {
+            GraphicsDeviceService.DeviceDisposing -= DeviceDisposeHandler;
             m_ContentManager.Dispose();
             m_bDisposed = true;
         }

@@ -16,6 +16,14 @@ namespace BelvoNex.OldEngine.Tests
         }
 
         [Fact]
+        public void MatrixViewPutsTheViewerAtTheEyeOfARotatedView()
+        {
+            Vector3 eye = new Vector3(3, 4, 5);
+            SimpleMatrixView view = new SimpleMatrixView(Matrix.CreateLookAt(eye, Vector3.Zero, Vector3.Up), Matrix.CreatePerspectiveFieldOfView(1, 1, 1, 10));
+            Assert.InRange((eye - view.ViewerPosition).Length(), 0, 1e-4f);
+        }
+
+        [Fact]
         public void HDRValuesSetWhileRunningReachTheEffect()
         {
             using (Game game = new Game())
@@ -38,6 +46,11 @@ namespace BelvoNex.OldEngine.Tests
                 Assert.Equal(2f, effect.Parameters["fBloomIntensity"].Value);
                 Assert.Equal(true, effect.Parameters["bUseBlueShift"].Value);
                 Engine.StopServices();
+
+                // Disposed, it makes nothing again for a new device (the engine's content is gone).
+                processor.Dispose();
+                graphics.Dispose();
+                graphics.CreateDevice();
             }
         }
     }

@@ -45,12 +45,14 @@ namespace BelvoNex.Graphics
         protected abstract void CreateUnmanagedResources();
 
         /// <summary>
-        /// Handlers stay attached after dispose, so a later device event can still recreate
-        /// resources.
+        /// Releases the resources and detaches the device handlers, so no later device event
+        /// recreates them.
         /// </summary>
         public void Dispose()
         {
             if(m_bDataCreated) {
+                Engine.InternalCommunicator.GraphicsDeviceService.DeviceReset -= DeviceResetHandler;
+                Engine.InternalCommunicator.GraphicsDeviceService.DeviceCreated -= DeviceCreatedHandler;
                 ReleaseResources();
             }
         }

@@ -20,9 +20,9 @@ namespace BelvoNex.Graphics
         public void SetViewMatrix(Matrix in_mView)
         {
             ViewTransform  = in_mView;
-            // The negated translation equals the eye position only when the view matrix has no
-            // rotation.
-            ViewerPosition = -in_mView.Translation;
+            // The eye position is the translation of the inverted view matrix, which holds for
+            // rotated views too.
+            ViewerPosition = Matrix.Invert(in_mView).Translation;
         }
 
         public void SetProjectionMatrix(Matrix in_mProjection)

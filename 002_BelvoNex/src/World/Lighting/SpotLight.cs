@@ -129,6 +129,11 @@ namespace BelvoNex.World.Lighting
         public static void RecreateShadowingInfoHolder()
         {
             GraphicsDevice GD = Engine.InternalCommunicator.GraphicsDevice;
+            // The target and buffer of the previous size or device are released first.
+            if(s_ShadowingInfo != null) {
+                s_ShadowingInfo.Dispose();
+                s_ShadowingInfoDepthStencil.Dispose();
+            }
             s_ShadowingInfo = new RenderTarget2D(
                 GD,
                 s_iShadowMapSize,
@@ -215,8 +220,8 @@ namespace BelvoNex.World.Lighting
             ViewRepresentation LightView = GetLightView();
             TechniqueDescription td = new TechniqueDescription("SpotLight");
             td.FloatParameters["fLightAngle"]      = m_fAngle;
-            // The reciprocal of the size gives the size of one texel, for example 1/1024.
-            td.FloatParameters["fInvShadowMapSize"] = 1.0f / s_iShadowMapSize;
+            // The reciprocal of the target's size gives the size of one texel, for example 1/1024.
+            td.FloatParameters["fInvShadowMapSize"] = 1.0f / s_ShadowingInfo.Width;
             td.FloatParameters["fLightIntensity"]  = Intensity;
             td.FloatParameters["fLightRadius"]     = m_fRadius;
             td.VectorParameters["vLightPositionWS"]  = new Vector4(m_vPosition, 1.0f);
