@@ -177,6 +177,11 @@ namespace TestArea
 
 			if (unloadAllContent)
 			{
+				// The per-part clones are this game's own, so the content manager does not free them.
+				foreach (Model model in m_aModels)
+					foreach (ModelMesh mesh in model.Meshes)
+						foreach (ModelMeshPart mp in mesh.MeshParts)
+							mp.Effect.Dispose();
 				m_ContentManager.Unload();
 			}
 		}
