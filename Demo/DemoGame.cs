@@ -312,11 +312,11 @@ namespace Demo
             float totalSeconds = (float)gameTime.TotalGameTime.TotalSeconds;
             // Angle in radians grows 0.3 per second, one lap of the radius-15 circle at height 10
             // every 2π/0.3 ≈ 21 seconds.
-            var fireballPos = totalSeconds * 0.3f;
+            var fireballAngle = totalSeconds * 0.3f;
             this.fireballSystem.Position =
-                new Vector3((float)Math.Cos(fireballPos) * 15,
+                new Vector3((float)Math.Cos(fireballAngle) * 15,
                             10,
-                            (float)Math.Sin(fireballPos) * 15);
+                            (float)Math.Sin(fireballAngle) * 15);
 
             // The light follows the particles so the glow stays centered on the visible fireball.
             this.fireballLight.Position = this.fireballSystem.Position;
