@@ -396,12 +396,9 @@ namespace Demo
             // to the real back buffer and the result copied there unblended.
             base.Draw(gameTime);
 
-            Renderer device = this.renderer;
-            GraphicsDevice graphicsDevice = this.graphicsDeviceManager.GraphicsDevice;
+            this.graphicsDeviceManager.GraphicsDevice.SetRenderTarget(0, null);
 
-            graphicsDevice.SetRenderTarget(0, null); 
-
-            device.RenderTexture(this.backBufferHolder.Contents, Vector2.Zero, SpriteBlendMode.None);
+            this.renderer.RenderTexture(this.backBufferHolder.Contents, Vector2.Zero, SpriteBlendMode.None);
 
             this.DrawInfo();
         }
