@@ -333,7 +333,7 @@ namespace Demo
             // Jitter amplitude swings between 0.002 and 0.006 units (0.004 × (1 ± 0.5)) about
             // three times per second.
             float oscStrength =
-                (0.004f) * (1 + (float)Math.Sin(totalSeconds * 3.333f) * 0.5f);
+                0.004f * (1 + (float)Math.Sin(totalSeconds * 3.333f) * 0.5f);
             // Unrelated frequencies on X and Z keep the wobble from settling into a visible
             // repeating loop.
             this.flameLight.Position = this.flameLightBasePosition + new Vector3((float)Math.Cos(10 * totalSeconds) * oscStrength, 0,
