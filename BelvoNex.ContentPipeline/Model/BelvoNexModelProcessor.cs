@@ -37,14 +37,14 @@ namespace BelvoNex.ContentPipeline.Model
                 // false keeps any normals the mesh already has and only fills in missing ones.
                 MeshHelper.CalculateNormals(mesh, false);
 
-                bool b = true;
+                bool hasTextureCoordinates = true;
                 foreach (GeometryContent geom in mesh.Geometry)
                 {
                     // Tangent frames need texture coordinate 0; if any geometry in the mesh lacks
                     // it, the whole mesh is skipped.
-                    b = b && geom.Vertices.Channels.Contains(VertexChannelNames.TextureCoordinate(0));
+                    hasTextureCoordinates = hasTextureCoordinates && geom.Vertices.Channels.Contains(VertexChannelNames.TextureCoordinate(0));
                 }
-                if (b)
+                if (hasTextureCoordinates)
                 {
                     MeshHelper.CalculateTangentFrames(mesh, VertexChannelNames.TextureCoordinate(0), VertexChannelNames.Tangent(0), VertexChannelNames.Binormal(0));
                 }
