@@ -57,20 +57,20 @@ namespace BelvoNex.ContentPipeline
             {
                 // The true argument overwrites any normals the mesh already has.
                 MeshHelper.CalculateNormals(mesh, true);
-                bool flag = false;
+                bool hasTangents = false;
                 bool hasTextureCoordinates = true;
                 foreach (GeometryContent geometry in mesh.Geometry)
                 {
                     hasTextureCoordinates = hasTextureCoordinates && geometry.Vertices.Channels.Contains(VertexChannelNames.TextureCoordinate(0));
                     if (geometry.Vertices.Channels.Contains(VertexChannelNames.Tangent(0)))
                     {
-                        flag = true;
+                        hasTangents = true;
                         break;
                     }
                 }
                 // Tangents and binormals come from texture channel 0, and only when every geometry
                 // in the mesh has it and none already has a tangent channel.
-                if (!flag && hasTextureCoordinates)
+                if (!hasTangents && hasTextureCoordinates)
                 {
                     MeshHelper.CalculateTangentFrames(mesh, VertexChannelNames.TextureCoordinate(0), 
                         VertexChannelNames.Tangent(0), VertexChannelNames.Binormal(0));
