@@ -91,15 +91,15 @@ namespace BelvoNex.Engine.Utils {
                                                     Viewport viewport) {
             Vector3[] projectedPoints = new Vector3[worldSpacePoints.Length];
             for (int i = 0; i < projectedPoints.Length; i++) {
-                Vector4 temp = Vector4.Transform(worldSpacePoints[i],
+                Vector4 clipSpacePoint = Vector4.Transform(worldSpacePoints[i],
                                                  viewProjectionMatrix);
                 // Divides by W, flips Y and maps clip space -1..1 to 0..1. Example: X=0.5, W=1
                 // gives 0.75.
                 projectedPoints[i]
                     = new Vector3(0.5f, 0.5f, 0.0f)
                         + new
-                            Vector3(temp.X, temp.Y, 0.0f)
-                        * new Vector3(0.5f, -0.5f, 0.0f) / temp.W;
+                            Vector3(clipSpacePoint.X, clipSpacePoint.Y, 0.0f)
+                        * new Vector3(0.5f, -0.5f, 0.0f) / clipSpacePoint.W;
             }
 
             BoundingBox screenSpaceBox =
