@@ -8,7 +8,7 @@ namespace BelvoNex.Engine.Utils {
         /// Shared scratch buffer for the eight box corners; every use must hold a lock on it, since
         /// concurrent callers would otherwise overwrite each other's corners.
         /// </summary>
-        private static Vector3[] corners = new Vector3[8];
+        private static Vector3[] corners = new Vector3[BoundingBox.CornerCount];
 
         public static BoundingBox TransformBoundingBox( BoundingBox box,
                                                         Matrix transformation) {
@@ -26,7 +26,7 @@ namespace BelvoNex.Engine.Utils {
                                                  out BoundingBox result) {
             lock (corners) {
                 box.GetCorners(corners);
-                for (int i = 0; i < 8; i++)
+                for (int i = 0; i < BoundingBox.CornerCount; i++)
                     corners[i] = Vector3.Transform(corners[i], transformation);
 
                 result = BoundingBox.CreateFromPoints(corners);

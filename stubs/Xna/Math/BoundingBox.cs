@@ -9,6 +9,8 @@ namespace Microsoft.Xna.Framework
     [Serializable]
     public struct BoundingBox : IEquatable<BoundingBox>
     {
+        public const int CornerCount = 8;
+
         public Vector3 Min;
         public Vector3 Max;
 
