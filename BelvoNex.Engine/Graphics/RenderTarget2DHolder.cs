@@ -48,7 +48,7 @@ namespace BelvoNex.Engine.Graphics
 		}
 
 		public RenderTarget2DHolder(RenderTarget2D target, DepthStencilBuffer depthStencilBuffer) :
-			this(target, depthStencilBuffer, DefaultInitialColor, 1f)
+			this(target, depthStencilBuffer, DefaultInitialColor, DefaultInitialDepth)
 		{
 		}
 

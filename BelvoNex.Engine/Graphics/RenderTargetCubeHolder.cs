@@ -69,7 +69,7 @@ namespace BelvoNex.Engine.Graphics
 
 		public RenderTargetCubeHolder(RenderTargetCube target, DepthStencilBuffer depthStencilBuffer, 
 									CubeMapFace cubeMapFace) :
-			this(target, depthStencilBuffer, cubeMapFace, DefaultInitialColor, 1f)
+			this(target, depthStencilBuffer, cubeMapFace, DefaultInitialColor, DefaultInitialDepth)
 		{
 		}
 
