@@ -51,6 +51,8 @@ namespace Microsoft.Xna.Framework.Graphics
             new VertexElement(0, 12, VertexElementFormat.Vector2, VertexElementMethod.Default, VertexElementUsage.TextureCoordinate, 0)
         };
 
+        public static int SizeInBytes => 20;
+
         public Vector3 Position;
         public Vector2 TextureCoordinate;
 
