@@ -6,7 +6,7 @@ namespace BelvoNex.Engine.Graphics
 {
 	/// <summary>
 	/// Provides holder for render-target (cube) and its properties.
-	/// Used by <see cref="RendererService"/> for auto render-target recreation.
+	/// Used by <see cref="Renderer"/> for auto render-target recreation.
 	/// </summary>
 	public class RenderTargetCubeInfoHolder : RenderTargetInfoHolder
 	{

@@ -5,7 +5,7 @@ namespace BelvoNex.Engine.Graphics
 {
 	/// <summary>
 	/// Base class for holders of render-targets.
-	/// Used by <see cref="RendererService"/> for auto render-target recreation.
+	/// Used by <see cref="Renderer"/> for auto render-target recreation.
 	/// </summary>
 	public abstract class RenderTargetInfoHolder : IDisposable
 	{
