@@ -248,9 +248,9 @@ namespace BelvoNex.Engine.Graphics
             {
                 batchGeometryPackCollection.Clear();
             }
-            for (int it = 0; it < visibleEntities.Count; it++)
+            for (int entityIndex = 0; entityIndex < visibleEntities.Count; entityIndex++)
             {
-                Entity entity = visibleEntities[it];
+                Entity entity = visibleEntities[entityIndex];
                 // Visible entities that are not renderable are ignored.
                 if (entity is IRenderableEntity)
                 {
@@ -260,9 +260,9 @@ namespace BelvoNex.Engine.Graphics
                         continue;
                     }
                     BatchReadOnlyCollection batchReadOnlyCollection = renderableEntity.GetBatches(viewer);
-                    for (int b = 0; b < batchReadOnlyCollection.Count; b++)
+                    for (int batchIndex = 0; batchIndex < batchReadOnlyCollection.Count; batchIndex++)
                     {
-                        Batch batch = batchReadOnlyCollection[b];
+                        Batch batch = batchReadOnlyCollection[batchIndex];
                         // One collection per distinct effect; batches sharing an effect are drawn
                         // together.
                         if (!effectsDictionary.ContainsKey(batch.Effect))
