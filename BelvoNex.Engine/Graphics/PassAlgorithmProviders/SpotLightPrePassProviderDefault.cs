@@ -17,12 +17,12 @@ namespace BelvoNex.Engine.Graphics.PassAlgorithmProviders {
         /// every key written here must have been added there first.
         /// </summary>
         protected override void OnLightReset() {
-            SpotLight dirLight = (SpotLight) Light;
-            FloatParameters["LIGHTDISTANCECOEFFICIENT"].Value = StandartSemantics.GetValueForLightDistanceCoefficient(dirLight.Spot.MinDistance, dirLight.Spot.MaxDistance);
-            Vector2Parameters["LIGHTSPOTCOEFFICIENTS"].Value = StandartSemantics.GetValueForLightSpotCoefficients(dirLight.Spot.Angle);
-            Vector3Parameters["LIGHTPOSITION"].Value = dirLight.Spot.Position;
-            Vector3Parameters["LIGHTDIRECTION"].Value = dirLight.Spot.Direction;
-            Vector4Parameters["LIGHTDISTANCES"].Value = StandartSemantics.GetValueForLightDistances(dirLight.Spot.MinDistance, dirLight.Spot.MaxDistance);
+            SpotLight spotLight = (SpotLight) Light;
+            FloatParameters["LIGHTDISTANCECOEFFICIENT"].Value = StandartSemantics.GetValueForLightDistanceCoefficient(spotLight.Spot.MinDistance, spotLight.Spot.MaxDistance);
+            Vector2Parameters["LIGHTSPOTCOEFFICIENTS"].Value = StandartSemantics.GetValueForLightSpotCoefficients(spotLight.Spot.Angle);
+            Vector3Parameters["LIGHTPOSITION"].Value = spotLight.Spot.Position;
+            Vector3Parameters["LIGHTDIRECTION"].Value = spotLight.Spot.Direction;
+            Vector4Parameters["LIGHTDISTANCES"].Value = StandartSemantics.GetValueForLightDistances(spotLight.Spot.MinDistance, spotLight.Spot.MaxDistance);
         }
 
         /// <summary>
