@@ -161,12 +161,12 @@ namespace BelvoNex.Engine.World
             this.RecalculateWorldBoundary();
 
             // Raise event
-            EntityTransformationChangeHandler e = this.transformationChangeHandler;
+            EntityTransformationChangeHandler handler = this.transformationChangeHandler;
             // The handler is copied to a local first so a concurrent unsubscribe between the null
             // check and the call cannot cause a null invocation.
-            if (e != null)
+            if (handler != null)
             {
-                e(this);
+                handler(this);
             }
         }
 

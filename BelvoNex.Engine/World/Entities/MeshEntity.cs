@@ -212,10 +212,10 @@ namespace BelvoNex.Engine.World.Entities
         /// A box around the bounding sphere, then transformed, so the result is looser than the
         /// mesh itself.
         /// </summary>
-        private BoundingBox CalculateSphereBoundary(ModelMesh mesh, Matrix worldTransformation)
+        private BoundingBox CalculateSphereBoundary(ModelMesh mesh, Matrix meshTransformation)
         {
             BoundingBox boundary = BoundingBox.CreateFromSphere(mesh.BoundingSphere);
-            return MathUtils.TransformBoundingBox(boundary, worldTransformation);
+            return MathUtils.TransformBoundingBox(boundary, meshTransformation);
         }
 
         private void RebuildBatchCollection()
