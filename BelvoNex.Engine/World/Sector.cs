@@ -231,8 +231,7 @@ namespace BelvoNex.Engine.World
 
             for (int i = 0; i < this.spatialManagers.Count; i++)
 			{
-                SpatialManager manager = this.spatialManagers[i];
-                manager.GetEntitiesInVolume(volume, outputEntities);
+                this.spatialManagers[i].GetEntitiesInVolume(volume, outputEntities);
 			}
         }
 
@@ -253,8 +252,7 @@ namespace BelvoNex.Engine.World
 
             for (int i = 0; i < this.spatialManagers.Count; i++)
             {
-                SpatialManager manager = this.spatialManagers[i];
-                manager.GetEntitiesInVolume(volume, outputEntities);
+                this.spatialManagers[i].GetEntitiesInVolume(volume, outputEntities);
             }
         }
 
@@ -275,8 +273,7 @@ namespace BelvoNex.Engine.World
 
             for (int i = 0; i < this.spatialManagers.Count; i++)
             {
-                SpatialManager manager = this.spatialManagers[i];
-                manager.GetEntitiesInVolume(volume, outputEntities);
+                this.spatialManagers[i].GetEntitiesInVolume(volume, outputEntities);
             }
         }
 

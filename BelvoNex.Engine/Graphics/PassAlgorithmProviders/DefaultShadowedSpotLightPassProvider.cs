@@ -103,8 +103,6 @@ namespace BelvoNex.Engine.Graphics.PassAlgorithmProviders
         {
             base.LoadSpecificLightMatrixParameters();
 
-            SpotLight spotLight = (SpotLight)this.Light;
-
             // View times projection in XNA row-vector order, taken from the viewer set up during
             // depth rendering so both stay consistent.
             this.matrixParameters["LightViewProjectionMatrix"].Value = this.spotViewer.ViewMatrix * this.spotViewer.ProjectionMatrix;

@@ -185,8 +185,7 @@ namespace BelvoNex.Engine.World.SpatialManagers {
         protected override void UnregisterEntityImpl(Entity entity) {
             // Expects the entity to be registered; FindEntityNode returns null otherwise and the
             // next call then fails.
-            OctreeNode node = treeRoot.FindEntityNode(entity);
-            node.Unregister(entity);
+            treeRoot.FindEntityNode(entity).Unregister(entity);
         }
 
         protected override void UpdateEntityImpl(Entity entity) {
