@@ -95,7 +95,7 @@ namespace BelvoNex.Engine.Graphics.PassAlgorithmProviders
             if (prePassProvider == null)
                 throw new System.InvalidOperationException("Stencil-based optimizations are enabled but pre-pass provider is not available.");
 
-            prePassProvider.Light = (PointLight)Light;
+            prePassProvider.Light = Light;
             prePassProvider.Perform(context);
         }
 

@@ -83,7 +83,7 @@ namespace BelvoNex.Engine.Graphics.PassAlgorithmProviders
 				throw new InvalidOperationException("Stencil-based optimizations are enabled but pre-pass provider is not available.");
 
 			// The pre-pass provider is shared, so it is given the current light every time.
-			prePassProvider.Light = (SpotLight)Light;
+			prePassProvider.Light = Light;
 			prePassProvider.Perform(context);
 		}
 		
