@@ -27,7 +27,7 @@ namespace BelvoNex.Engine.Graphics.PassAlgorithmProviders
         }
 
         /// <summary>
-        /// Initializes common parameters that are to be set when <see cref="ManagerBase.Light"/>
+        /// Initializes common parameters that are to be set when <see cref="LightPassProviderDefault.Light"/>
         /// property is reset.
         /// </summary>
         protected override void OnLightReset()

@@ -18,7 +18,7 @@ namespace BelvoNex.Engine.Graphics.PassAlgorithmProviders
         }
 
         /// <summary>
-        /// Initializes common parameters that are to be set when <see cref="ManagerBase.Light"/>
+        /// Initializes common parameters that are to be set when <see cref="LightPrePassProviderDefault.Light"/>
         /// property is reset.
         /// </summary>
         protected override void OnLightReset()
