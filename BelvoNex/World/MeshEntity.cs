@@ -54,7 +54,7 @@ namespace BelvoNex.World
             // True until the first mesh is seen, so the first box replaces the empty start value
             // instead of being merged with it; merging with an empty box at the origin would
             // stretch the bounds to include the origin.
-            bool bBoundaryCalculated = true;
+            bool bFirstMesh = true;
             BoundingBox bbModel = new BoundingBox();
             BoundingBox bbMesh = new BoundingBox();
             // Absolute bone transforms place each mesh in model space, so boxes of meshes under
@@ -80,10 +80,10 @@ namespace BelvoNex.World
                     );
                 }
 
-                if (bBoundaryCalculated)
+                if (bFirstMesh)
                 {
                     bbModel = bbMesh;
-                    bBoundaryCalculated = false;
+                    bFirstMesh = false;
                 }
                 else
                 {
