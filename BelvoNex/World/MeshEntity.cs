@@ -101,8 +101,7 @@ namespace BelvoNex.World
         private BoundingBox CalculateSphereBoundary(ModelMesh in_Mesh, Matrix in_mWorldTransform)
         {
             // Create boundary
-            BoundingBox bb = BoundingBox.CreateFromSphere(in_Mesh.BoundingSphere);
-            return bb.ToWorldSpace(in_mWorldTransform);
+            return BoundingBox.CreateFromSphere(in_Mesh.BoundingSphere).ToWorldSpace(in_mWorldTransform);
         }
 
         /// <summary>

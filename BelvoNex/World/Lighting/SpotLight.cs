@@ -208,9 +208,7 @@ namespace BelvoNex.World.Lighting
             // light radius.
             Matrix mProj = Matrix.CreatePerspectiveFieldOfView(m_fAngle, 1.0f, 0.1f, m_fRadius);
 
-            SimpleMatrixView Result = new SimpleMatrixView(mView, mProj);
-
-            return (Result);
+            return (new SimpleMatrixView(mView, mProj));
         }
 
         protected internal override void RenderEntity(
