@@ -93,7 +93,7 @@ namespace BelvoNex
             }
 
             if((in_eServicesToStart & Services.FPSCounter) != 0) {
-                m_FPSCounter  = new BelvoNex.Utils.FPSCounter(in_Game);
+                m_FPSCounter  = new FPSCounter(in_Game);
                 in_Game.Components.Add(m_FPSCounter);
             }
 
