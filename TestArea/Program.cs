@@ -5,8 +5,8 @@ namespace TestArea
 		static void Main(string[] args)
 		{
 			// Disposing the game once Run returns releases its device and content.
-			using (TestArea t = new TestArea())
-				t.Run();
+			using (TestArea game = new TestArea())
+				game.Run();
 		}
 	}
 }

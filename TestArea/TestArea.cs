@@ -128,11 +128,11 @@ namespace TestArea
 							// The texture is read before the effect is replaced, because the
 							// BasicEffect is where it comes from. Each part must carry a
 							// BasicEffect or this cast yields null.
-							Texture2D t = (mp.Effect as BasicEffect).Texture;
+							Texture2D texture = (mp.Effect as BasicEffect).Texture;
 							// Each part gets its own clone so its tDiffuseMap does not overwrite
 							// another part's.
 							mp.Effect = m_LightingEffect.Clone(m_GraphicsDeviceManager.GraphicsDevice);
-							mp.Effect.Parameters["tDiffuseMap"].SetValue(t);
+							mp.Effect.Parameters["tDiffuseMap"].SetValue(texture);
 						}
 					}
 				}
