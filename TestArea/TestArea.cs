@@ -317,8 +317,7 @@ namespace TestArea
 			//
 			// Debug visualization when space is pressed
 			//
-			KeyboardState ks = Keyboard.GetState();
-			if (ks.IsKeyDown(Keys.Space) == true)
+			if (Keyboard.GetState().IsKeyDown(Keys.Space) == true)
 			{
 				// In HDR mode the debug overlay goes into the HDR target and is tone-mapped with
 				// the scene.
