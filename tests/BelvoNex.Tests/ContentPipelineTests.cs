@@ -26,7 +26,7 @@ namespace BelvoNex.Tests
         static readonly string PlaceholderModel = Path.Combine(BaseDirectory, "Content", "Models", "Placeholder.obj");
 
         /// <summary>
-        /// The build host with the 003 plug-in, working in the test folder, where the csproj copies the placeholder
+        /// The build host with the BelvoNex.ContentPipeline plug-in, working in the test folder, where the csproj copies the placeholder
         /// model and the material effects that the two model processors name (Default.fx, PlaceholderPlaceholder.fx
         /// in ./Content/Shaders).
         /// </summary>
