@@ -195,9 +195,9 @@ namespace BelvoNex.Engine.Graphics.Effects {
       EffectParameterUtils.SetParameterByName(Effect, FragmentWeightParamName,
         density / SamplesCount, true);
       EffectParameterUtils.SetParameterByName(Effect, GoboTextureParamName,
-        (Texture)goboTexture, true);
+        goboTexture, true);
       EffectParameterUtils.SetParameterByName(Effect, NoiseTextureParamName,
-        (Texture)noiseTexture, true);
+        noiseTexture, true);
       // The shader switches noise on only when a noise texture exists, so setting NoiseTexture to
       // null turns noise off.
       EffectParameterUtils.SetParameterByName(Effect, UseNoiseParamName,

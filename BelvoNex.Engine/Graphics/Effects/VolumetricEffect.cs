@@ -221,15 +221,15 @@ namespace BelvoNex.Engine.Graphics.Effects
             short[] indices = new short[samplesCount * 6];
             // Planes are spread over z in [0, 1) in unit space; with 75 samples the step is 1/75
             // and the last plane sits at 74/75.
-            float deltaZ = 1f / (float)samplesCount;
+            float deltaZ = 1f / samplesCount;
             for (int sampleIndex = 0; sampleIndex < samplesCount; ++sampleIndex)
             {
                 // Corners go (0,0), (0,1), (1,1), (1,0) so indices 0-1-2 and 0-2-3 split the
                 // square into two triangles sharing the diagonal.
-                vertices[sampleIndex * 4].Position = new Vector3(0.0f, 0.0f, deltaZ * (float)sampleIndex);
-                vertices[sampleIndex * 4 + 1].Position = new Vector3(0.0f, 1.0f, deltaZ * (float)sampleIndex);
-                vertices[sampleIndex * 4 + 2].Position = new Vector3(1.0f, 1.0f, deltaZ * (float)sampleIndex);
-                vertices[sampleIndex * 4 + 3].Position = new Vector3(1.0f, 0.0f, deltaZ * (float)sampleIndex);
+                vertices[sampleIndex * 4].Position = new Vector3(0.0f, 0.0f, deltaZ * sampleIndex);
+                vertices[sampleIndex * 4 + 1].Position = new Vector3(0.0f, 1.0f, deltaZ * sampleIndex);
+                vertices[sampleIndex * 4 + 2].Position = new Vector3(1.0f, 1.0f, deltaZ * sampleIndex);
+                vertices[sampleIndex * 4 + 3].Position = new Vector3(1.0f, 0.0f, deltaZ * sampleIndex);
                 // Indices are short, so the vertex count must stay below 32768; the sample maximum
                 // keeps it at 800.
                 indices[sampleIndex * 6] = (short)(sampleIndex * 4);
