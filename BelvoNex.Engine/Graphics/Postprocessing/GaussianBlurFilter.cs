@@ -148,8 +148,8 @@ namespace BelvoNex.Engine.Graphics.Postprocessing
         private void SetupGaussianBlurWeightsAndOffsets()
         {
             // Converts one texel of the copy into the coordinate scale the shader samples with.
-            float horizontalTexelOffsetScaleFactor = imageScaleFactor.X / (float)originalImageCopy.Width;
-            float verticalTexelOffsetScaleFactor = imageScaleFactor.Y / (float)originalImageCopy.Height;
+            float horizontalTexelOffsetScaleFactor = imageScaleFactor.X / originalImageCopy.Width;
+            float verticalTexelOffsetScaleFactor = imageScaleFactor.Y / originalImageCopy.Height;
 
             sampleWeights[0] = ComputeGaussian(0);
             sampleOffsets[0] = new Vector2(0);
@@ -221,8 +221,8 @@ namespace BelvoNex.Engine.Graphics.Postprocessing
             // The copy may be smaller than the source, hence the per-axis scale factor; with a
             // 1024-wide source and 512-wide copy X is 2.
             originalImageCopy = Renderer.GetTemporaryTextureCopy(originalImage);
-            imageScaleFactor = new Vector2((float)originalImage.Width / (float)originalImageCopy.Width,
-                (float)originalImage.Height / (float)originalImageCopy.Height);
+            imageScaleFactor = new Vector2((float)originalImage.Width / originalImageCopy.Width,
+                (float)originalImage.Height / originalImageCopy.Height);
         }
         #endregion
     }

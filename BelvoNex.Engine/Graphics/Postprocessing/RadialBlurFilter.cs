@@ -82,7 +82,7 @@ namespace BelvoNex.Engine.Graphics.Postprocessing
 			originalImageCopy	=	Renderer.GetTemporaryTextureCopy(originalImage);
 
 			// Calculate image scale factor
-			imageScaleFactor	=	new Vector2((float)originalImage.Width / (float)originalImageCopy.Width, (float)originalImage.Height / (float)originalImageCopy.Height);
+			imageScaleFactor	=	new Vector2((float)originalImage.Width / originalImageCopy.Width, (float)originalImage.Height / originalImageCopy.Height);
 		}
 
 		#endregion
