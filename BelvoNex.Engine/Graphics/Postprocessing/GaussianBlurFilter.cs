@@ -92,9 +92,8 @@ namespace BelvoNex.Engine.Graphics.Postprocessing
             get { return blurAmount; }
             set
             {
-                // Zero is accepted and means no blur (see ComputeGaussian); the lower check uses 0
-                // directly rather than MinBlurAmount.
-                if (value < 0 || value > MaxBlurAmount)
+                // Zero is accepted and means no blur (see ComputeGaussian).
+                if (value < MinBlurAmount || value > MaxBlurAmount)
                     throw new ArgumentOutOfRangeException("value", "value should lie between " + MinBlurAmount + " and " + MaxBlurAmount);
                 blurAmount = value;
             }

@@ -48,7 +48,7 @@ namespace BelvoNex.Engine.Graphics.Postprocessing
 		public float BlurAmount
 		{
 			get			{  return blurAmount;  }
-			set			{  if (value < 0 || value > 1) throw new ArgumentOutOfRangeException("value", "value should lie between 0 and " + MaxBlurAmount); blurAmount = value;  }
+			set			{  if (value < 0 || value > MaxBlurAmount) throw new ArgumentOutOfRangeException("value", "value should lie between 0 and " + MaxBlurAmount); blurAmount = value;  }
 		}
 
 
