@@ -530,13 +530,13 @@ namespace BelvoNex.Engine.Graphics.Effects
             float time,
             float endVelocity, float externalForce)
         {
-            Vector2 min;
+            Vector2 reach;
             Vector2 acceleration = new Vector2(externalForce) + velocityRange * (endVelocity - 1.0f) / time;
 
             Vector2 extremumPositionTime = -velocityRange / acceleration;
-            min = velocityRange * time + acceleration * time * time * 0.5f;
+            reach = velocityRange * time + acceleration * time * time * 0.5f;
             // Includes displacement 0, the spawn point.
-            min = new Vector2(Math.Min(min.X, 0.0f), Math.Max(min.Y, 0.0f));
+            reach = new Vector2(Math.Min(reach.X, 0.0f), Math.Max(reach.Y, 0.0f));
 
             // The epsilon test keeps -v/a out of use when a is about zero. Example: force -10,
             // velocities (5, 5), time 2, end velocity 1: acceleration is -10 and end displacement
@@ -545,15 +545,15 @@ namespace BelvoNex.Engine.Graphics.Effects
             {
                 float extremum = GetMovementPosition(velocityRange.X, acceleration.X, extremumPositionTime.X);
                 // Both turning points feed the same (lowest, highest) pair.
-                min = new Vector2(Math.Min(min.X, extremum), Math.Max(min.Y, extremum));
+                reach = new Vector2(Math.Min(reach.X, extremum), Math.Max(reach.Y, extremum));
             }
             if (Math.Abs(acceleration.Y) > float.Epsilon && extremumPositionTime.Y > 0.0f && extremumPositionTime.Y < time)
             {
                 float extremum = GetMovementPosition(velocityRange.Y, acceleration.Y, extremumPositionTime.Y);
-                min = new Vector2(Math.Min(min.X, extremum), Math.Max(min.Y, extremum));
+                reach = new Vector2(Math.Min(reach.X, extremum), Math.Max(reach.Y, extremum));
             }
 
-            return min;
+            return reach;
         }
         /// <summary>
         /// Builds the reach box axis by axis, offsets it by the emitter box, then rebuilds every
@@ -918,7 +918,7 @@ namespace BelvoNex.Engine.Graphics.Effects
                 // Save the current render state.
                 savedState.Capture();
 
-                SetCustomRenderStateState();
+                SetCustomRenderState();
 
                 // Set an effect parameter describing the viewport size. This is
                 // needed to convert particle sizes into screen space point sizes.
@@ -974,7 +974,7 @@ namespace BelvoNex.Engine.Graphics.Effects
                 savedState.Apply();
             }
         }
-        private void SetCustomRenderStateState()
+        private void SetCustomRenderState()
         {
             RenderState renderState = Renderer.Device.RenderState;
 
