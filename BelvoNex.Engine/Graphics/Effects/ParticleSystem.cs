@@ -784,8 +784,7 @@ namespace BelvoNex.Engine.Graphics.Effects
                 if (particleAge < particleDuration)
                     break;
 
-                ref Decimal frameNumber = ref particleFrameNumbers[firstActiveParticle];
-                frameNumber = Renderer.FrameNumber;
+                particleFrameNumbers[firstActiveParticle] = Renderer.FrameNumber;
 
                 // A particle retired before upload carries firstNewParticle along, so the new
                 // range never starts inside the retired region.
