@@ -168,22 +168,22 @@ namespace BelvoNex.Engine.Graphics.Postprocessing
                 // Offsets fall between texels (1.5, 3.5, 5.5 ...), so bilinear filtering blends
                 // two texels per tap.
                 float coefficient = sampleIndex * 2 + 1.5f;
-                Vector2 vector;
+                Vector2 offset;
                 if(Direction == GaussianBlurDirection.Horizontal)
                 {
-                    vector.X = horizontalTexelOffsetScaleFactor;
-                    vector.Y = 0;
+                    offset.X = horizontalTexelOffsetScaleFactor;
+                    offset.Y = 0;
                 }
                 else
                 {
-                    vector.Y = verticalTexelOffsetScaleFactor;
-                    vector.X = 0;
+                    offset.Y = verticalTexelOffsetScaleFactor;
+                    offset.X = 0;
                 }
 
-                vector *= coefficient;
+                offset *= coefficient;
 
-                sampleOffsets[sampleIndex * 2 + 1] = vector;
-                sampleOffsets[sampleIndex * 2 + 2] = -vector;
+                sampleOffsets[sampleIndex * 2 + 1] = offset;
+                sampleOffsets[sampleIndex * 2 + 2] = -offset;
             }
 
             // Normalised so the weights sum to 1 and brightness is preserved; the sum counts each
