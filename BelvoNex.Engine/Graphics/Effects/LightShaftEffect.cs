@@ -248,8 +248,8 @@ namespace BelvoNex.Engine.Graphics.Effects {
       // Inverting view and projection maps screen-projection space back to world space, and the
       // spot frustum matrix then carries those points into the light's projection.
       var cameraMatrix = Matrix.Invert(viewer.ViewMatrix);
-      Matrix cameraProjecitonMatrix = Matrix.Invert(viewer.ProjectionMatrix);
-      var projToWorld = cameraProjecitonMatrix * cameraMatrix;
+      Matrix projectionInverse = Matrix.Invert(viewer.ProjectionMatrix);
+      var projToWorld = projectionInverse * cameraMatrix;
       var projToLightProjection = projToWorld * spot.Frustum.Matrix;
       // Scaling by 0.5 and translating by 0.5 moves light-projection x and y from [-1, 1] into
       // texture range [0, 1]; for example -1 becomes 0 and 1 becomes 1.
